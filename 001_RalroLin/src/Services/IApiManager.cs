@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Fusillade;
+
+namespace RalroLin.Services
+{
+    /// <summary>
+    /// Calls the web API, with each request scheduled at the given Fusillade priority.
+    /// </summary>
+    public interface IApiManager
+    {
+        Task<HttpResponseMessage> GetVideos(Priority priority);
+
+        Task<HttpResponseMessage> GetPdfs(Priority priority);
+
+        /// <summary>
+        /// The key selects the endpoint segment, as in the service's "/api/{key}" route.
+        /// </summary>
+        Task<HttpResponseMessage> GetAll(string key, Priority priority);
+
+        Task<HttpResponseMessage> SignIn(Dictionary<string, object> data, Priority priority);
+
+        Task<HttpResponseMessage> ChangePassword(Dictionary<string, object> data, Priority priority);
+
+        Task<HttpResponseMessage> ResetPassword(string email, Priority priority);
+    }
+}
