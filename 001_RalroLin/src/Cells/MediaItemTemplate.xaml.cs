@@ -1,5 +1,4 @@
 using FFImageLoading.Forms;
-using RalroLin.Model;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

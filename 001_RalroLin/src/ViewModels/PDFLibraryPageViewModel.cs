@@ -14,7 +14,6 @@ using Prism.Navigation;
 using Prism.Services;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
-using RalroLin.Events;
 using RalroLin.Helpers;
 using RalroLin.Infrastructure;
 using RalroLin.Models;

@@ -53,7 +53,7 @@ namespace RalroLin.ViewModels
             // has done it yet.
             if (!_pdfDataStore.IsInitialized)
             {
-                _pdfDataStore.Initialize("pdfs");
+                _pdfDataStore.Initialize("pdfs", false);
             }
 
             _stopwatch = new Stopwatch();

@@ -12,7 +12,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
-using RalroLin.Events;
 using RalroLin.Helpers;
 using RalroLin.Infrastructure;
 using RalroLin.Models;
@@ -32,10 +31,55 @@ namespace RalroLin.ViewModels
         private readonly IPageDialogService _pageDialogService;
         private readonly IApiManager _apiManager;
 
+        public ProgrammingPageViewModel(IDeviceService deviceService,
+            INavigationService navigationService,
+            IPageDialogService pageDialogService,
+            IApiManager apiManager
+        ) : base(deviceService, navigationService, pageDialogService)
+        {
+            _navigationService = navigationService;
+            _pageDialogService = pageDialogService;
+            _apiManager = apiManager;
+
+            Videos = new ObservableRangeCollection<Video>();
+            ProtocodeVideos = new ObservableRangeCollection<Video>();
+            ProtocodeResources = new ObservableRangeCollection<Pdf>();
+            Banners = new ObservableRangeCollection<string>();
+            Backdrops = new ObservableRangeCollection<Models.Image>();
+
+            // Choosing a video or the manual opens the player or the reader, then the selection is
+            // cleared so the same item can be chosen again.
+            this.WhenAnyValue(x => x.SelectedVideo)
+                .Subscribe(async video =>
+                {
+                    if (video != null)
+                    {
+                        await ExecuteShowVideoPlayerCommand(video).ConfigureAwait(false);
+
+                        SelectedVideo = null;
+                    }
+                });
+            this.WhenAnyValue(x => x.SelectedPdf)
+                .Subscribe(async pdf =>
+                {
+                    if (pdf != null)
+                    {
+                        await ExecuteShowPDFReaderCommand(pdf).ConfigureAwait(false);
+
+                        SelectedPdf = null;
+                    }
+                });
+
+            LoadAllCoursesCommand = new DelegateCommand(async () => await InitializeAsync());
+            LoadProtocodeVideosCommand = new DelegateCommand(ExecuteLoadProtocodeVideosCommand);
+            LoadProtocodeResourcesCommand = new DelegateCommand(ExecuteLoadProtocodeResourcesCommand);
+            ShowPdfReaderCommand = new DelegateCommand<Pdf>(async pdf => { await ExecuteShowPDFReaderCommand(pdf).ConfigureAwait(false); });
+            ShowVideoPlayerCommand = new DelegateCommand<Video>(async video => { await ExecuteShowVideoPlayerCommand(video).ConfigureAwait(false); });
+            ShowVideoSearchCommand = new DelegateCommand(async () => { await ExecuteShowSearchVideosCommand().ConfigureAwait(false); });
+        }
+
         public override Task InitializeAsync(INavigationParameters parameters)
         {
-            // LoadAllCoursesCommand is never assigned in the constructor, so this relies on it
-            // being set elsewhere before navigation.
             return Task.Factory.StartNew(() => LoadAllCoursesCommand.Execute(), TaskCreationOptions.LongRunning);
         }
 

@@ -75,6 +75,43 @@ namespace RalroLin.ViewModels
 
         #region Constructors
 
+        public VideoLibraryPageViewModel(IDeviceService deviceService,
+            INavigationService navigationService,
+            IPageDialogService pageDialogService,
+            IApiManager apiManager
+        ) : base(deviceService, navigationService, pageDialogService)
+        {
+            _navigationService = navigationService;
+            _pageDialogService = pageDialogService;
+            _apiManager = apiManager;
+
+            Videos = new ObservableRangeCollection<Video>();
+            DEXTVideos = new ObservableRangeCollection<Video>();
+            MathTutorialVideos = new ObservableRangeCollection<Video>();
+            JHSCourses = new ObservableRangeCollection<Video>();
+            Banners = new ObservableRangeCollection<string>();
+            Backdrops = new ObservableRangeCollection<Image>();
+
+            // Choosing a video opens the player, then the selection is cleared so the same video
+            // can be chosen again.
+            this.WhenAnyValue(x => x.SelectedVideo)
+                .Subscribe(async video =>
+                {
+                    if (video != null)
+                    {
+                        await ExecuteShowVideoPlayerCommand(video).ConfigureAwait(false);
+
+                        SelectedVideo = null;
+                    }
+                });
+
+            LoadAllCoursesCommand = new DelegateCommand(async () => await InitializeAsync());
+            LoadDEXTVideosCommand = new DelegateCommand(ExecuteLoadDEXTVideosCommand);
+            LoadMathTutorialVideosCommand = new DelegateCommand(ExecuteLoadMathTutorialVideosCommand);
+            ShowVideoPlayerCommand = new DelegateCommand<Video>(async video => { await ExecuteShowVideoPlayerCommand(video).ConfigureAwait(false); });
+            ShowVideoSearchCommand = new DelegateCommand(async () => { await ExecuteShowSearchVideosCommand().ConfigureAwait(false); });
+        }
+
         /// <summary>
         /// Loading runs on a dedicated long-running task so the navigation call is not blocked by
         /// the initial load.

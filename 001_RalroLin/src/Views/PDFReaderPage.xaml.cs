@@ -1,3 +1,4 @@
+using RalroLin.Infrastructure;
 using Xamarin.Forms;
 
 namespace RalroLin.Views
@@ -9,5 +10,14 @@ namespace RalroLin.Views
         /// </summary>
         public PDFReaderPage()
             => InitializeComponent();
+
+        /// <summary>
+        /// Going back runs the view model's GoBack, which tells the library whether to reload.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            (BindingContext as NavigationViewModelBase)?.GoBackCommand.Execute();
+            return true;
+        }
     }
 }

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace RalroLin.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AssessmentsPage : ContentPage
+    {
+        public AssessmentsPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
