@@ -9,6 +9,9 @@ using Urho.Audio;
 using Urho.Droid;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Application = Urho.Application;
+using Color = Urho.Color;
+using Frame = Com.Google.AR.Core.Frame;
 
 namespace RalroLin.Droid
 {

@@ -95,7 +95,7 @@ namespace Java.Interop
             const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (var t = peer.GetType(); t != null; t = t.BaseType)
                 foreach (var m in t.GetMethods(all | BindingFlags.Instance))
-                    if (m.GetCustomAttribute<RegisterAttribute>() is { } r && r.Name == name && r.Signature == signature)
+                    if (m.GetCustomAttribute<RegisterAttribute>(false) is { } r && r.Name == name && r.Signature == signature)
                     {
                         var handler = (Delegate)t.GetMethod(r.Connector, all | BindingFlags.Static).Invoke(null, null);
                         return handler.DynamicInvoke(new object[] { IntPtr.Zero, self }.Concat(args.Cast<object>()).ToArray());

@@ -39,13 +39,13 @@ namespace Plugin.Permissions
             lock (Gate) return File.Exists(FilePath()) && File.ReadAllLines(FilePath()).Contains(name);
         }
 
-        public Task<PermissionStatus> CheckPermissionStatusAsync<T>() where T : new() =>
+        public Task<PermissionStatus> CheckPermissionStatusAsync<T>() =>
             Task.FromResult(IsGranted(typeof(T).Name) ? PermissionStatus.Granted : PermissionStatus.Denied);
 
         // Android shows a rationale only after the user refused once; this device never refuses.
         public Task<bool> ShouldShowRequestPermissionRationaleAsync(Permission permission) => Task.FromResult(false);
 
-        public Task<PermissionStatus> RequestPermissionAsync<T>() where T : new()
+        public Task<PermissionStatus> RequestPermissionAsync<T>()
         {
             var name = typeof(T).Name;
             if (!IsGranted(name))

@@ -16,6 +16,7 @@ using Xamarin.Forms.Platform.Android;
 using Urho.Droid;
 using Urho;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(RalroLin.Controls.ARView), typeof(ARViewRenderer))]
 namespace RalroLin.Droid.Renderers
 {
     public class ARViewRenderer : UIViewRenderer

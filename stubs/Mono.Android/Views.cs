@@ -1,0 +1,52 @@
+// Stand-in for Mono.Android's Android.Views (View, ViewGroup, MotionEvent) and Android.Webkit (WebView, WebSettings).
+using System;
+using Android.Content;
+using Android.Runtime;
+
+namespace Android.Views
+{
+    public class View : Java.Lang.Object
+    {
+        IOnLongClickListener longClickListener;
+
+        public View(Context context) => Context = context;
+        public Context Context { get; }
+        public ViewGroup Parent { get; internal set; }
+        public bool LongClickable { get; set; }
+        public void SetOnLongClickListener(IOnLongClickListener l) => longClickListener = l;
+
+        public interface IOnLongClickListener
+        {
+            bool OnLongClick(View v);
+        }
+    }
+
+    public class ViewGroup : View
+    {
+        public ViewGroup(Context context) : base(context) { }
+        public void AddView(View child) => child.Parent = this;
+        public void RemoveView(View view) { if (view.Parent == this) view.Parent = null; }
+    }
+
+    [Register("android/view/MotionEvent", DoNotGenerateAcw = true)]
+    public sealed class MotionEvent : Java.Lang.Object
+    {
+        internal MotionEvent(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+}
+
+namespace Android.Webkit
+{
+    public class WebView : Android.Views.ViewGroup
+    {
+        public WebView(Context context) : base(context) { }
+        public WebSettings Settings { get; } = new WebSettings();
+    }
+
+    public class WebSettings : Java.Lang.Object
+    {
+        public bool AllowFileAccess { get; set; }
+        public bool AllowFileAccessFromFileURLs { get; set; }
+        public bool AllowUniversalAccessFromFileURLs { get; set; }
+    }
+}
