@@ -9,6 +9,9 @@ using RalroLin.Services;
 using RalroLin.ViewModels;
 using RalroLin.Views;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 
 namespace RalroLin
 {

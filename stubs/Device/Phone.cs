@@ -12,7 +12,7 @@ using System.Threading;
 using Android.App;
 using Xamarin.Forms.Platform.Android;
 
-namespace Phone
+namespace PhoneDevice
 {
     public static class Program
     {

@@ -128,6 +128,7 @@ namespace Xamarin.Forms.Platform.Android
             foreach (var page in now.Where(p => !shown.Contains(p)))
             {
                 shown.Add(page);
+                if (!(page is IPageContainer<Page> || page is FlyoutPage)) Console.WriteLine($"[display] {page.GetType().Name} appears");
                 page.SendAppearing();
             }
         }

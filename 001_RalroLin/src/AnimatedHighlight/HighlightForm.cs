@@ -36,10 +36,11 @@ namespace RalroLin.AnimatedHighlight
             _highlighted = element;
             // From is a copy: the animation writes every frame into it.
             var from = _strokeDash != null ? new StrokeDash(_strokeDash) : new StrokeDash(new[] { 0f, _pathLength }, to.Phase);
-            new StrokeDashAnimation(from, to, _settings.AnimationDuration).Start(dash =>
+            // The frame callback runs before the tick's values are written, so drawing is posted.
+            new StrokeDashAnimation(from, to, _settings.AnimationDuration) { Easing = _settings.AnimationEasing }.Start(dash =>
             {
                 _strokeDash = dash;
-                canvasView.InvalidateSurface();
+                Device.BeginInvokeOnMainThread(canvasView.InvalidateSurface);
             });
         }
 
@@ -62,6 +63,7 @@ namespace RalroLin.AnimatedHighlight
             {
                 Style = SKPaintStyle.Stroke,
                 StrokeWidth = _settings.StrokeWidth,
+                StrokeCap = SKStrokeCap.Square,
                 IsAntialias = true,
                 Shader = shader,
                 PathEffect = dash
@@ -94,7 +96,6 @@ namespace RalroLin.AnimatedHighlight
         {
             var path = new SKPath();
             float length = 0;
-            SKPoint last = default;
             var outlines = new List<(View, float, float)>();
             foreach (var element in layout.Children.Where(c => c is Entry || c is Button))
             {
@@ -108,17 +109,17 @@ namespace RalroLin.AnimatedHighlight
                 }
                 else
                 {
+                    length += SKPoint.Distance(path.LastPoint, corner);
                     path.LineTo(corner);
-                    length += SKPoint.Distance(last, corner);
                 }
 
                 path.LineTo(r.Left, r.Top);
                 path.LineTo(r.Right, r.Top);
                 path.LineTo(r.Right, r.Bottom);
                 path.LineTo(corner);
-                outlines.Add((element, length, 2 * (r.Width + r.Height)));
-                length += 2 * (r.Width + r.Height);
-                last = corner;
+                float outline = 2 * (r.Width + r.Height);
+                outlines.Add((element, length, outline));
+                length += outline;
             }
 
             // Swapped in whole (not disposed): Draw may be using the old path on the UI thread.

@@ -12,7 +12,7 @@ namespace RalroLin.AnimatedHighlight
         public StrokeDash From { get; }
         public StrokeDash To { get; }
         public TimeSpan Duration { get; }
-        public Xamarin.Forms.Easing Easing { get; }
+        public Xamarin.Forms.Easing Easing { get; set; }
 
         public StrokeDashAnimation(StrokeDash from, StrokeDash to, TimeSpan duration)
         {

@@ -55,7 +55,7 @@ namespace RalroLin.Infrastructure
 
         public virtual void Destroy() => Connectivity.ConnectivityChanged -= OnConnectivityChanged;
 
-        protected virtual Task GoBack() => NavigationService.GoBackAsync();
+        protected virtual Task GoBack() => NavigationService.GoBackAsync(new NavigationParameters());
 
         /// <summary>
         /// Awaits the task behind a loading dialog; a failure is tracked and shown, not thrown.
@@ -63,15 +63,15 @@ namespace RalroLin.Infrastructure
         protected async Task RunSafe(Task task, string runningMessage = "Please wait")
         {
             IsBusy = true;
+            var loading = UserDialogs.Instance.Loading(runningMessage, null, null, true);
             try
             {
-                using (UserDialogs.Instance.Loading(runningMessage))
-                {
-                    await task;
-                }
+                await task;
+                loading.Hide();
             }
             catch (Exception ex)
             {
+                loading.Hide();
                 Crashes.TrackError(ex);
                 await UserDialogs.Instance.AlertAsync(ex.Message, "Error", "OK");
             }

@@ -90,7 +90,7 @@ namespace RalroLin.Services
         /// </summary>
         /// <param name="fileName">the name of the file in question</param>
         /// <returns></returns>
-        public async Task<(bool IsExist, string Path)> FileExists(string fileName)
+        public async Task<(bool doesExist, string fileName)> FileExists(string fileName)
         {
             //check to see if pdf folder exist
             if (!await StorageHelper.IsFolderExistAsync(_pdfFolderName))

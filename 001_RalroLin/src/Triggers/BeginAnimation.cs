@@ -1,6 +1,5 @@
 using System;
 using RalroLin.Animations;
-using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 
 namespace RalroLin.Triggers

@@ -18,6 +18,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using MenuItem = RalroLin.Models.MenuItem;
 
 namespace RalroLin.ViewModels
 {

@@ -19,7 +19,6 @@ using RalroLin.Infrastructure;
 using RalroLin.Models;
 using RalroLin.Services;
 using RalroLin.Views;
-using Xamarin.CommunityToolkit.UI.Views.Options;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Color = System.Drawing.Color;

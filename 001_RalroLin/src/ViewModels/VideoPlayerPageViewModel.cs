@@ -9,7 +9,6 @@ using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using RalroLin.Infrastructure;
 using RalroLin.Models;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -9,6 +9,7 @@ using RalroLin.Controls;
 using RalroLin.Converters;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 
 namespace RalroLin.Views
 {
