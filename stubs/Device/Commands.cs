@@ -23,6 +23,11 @@ namespace PhoneDevice
             if (held.Pan != null) held.Pan.SendPanCompleted(held.View, 1);
             held = default;
             var s = Scan.Take();
+            if (PhoneDisplay.Dialogs.Count > 0 && new[] { "type", "swipe", "select", "menu", "pan", "doubletap" }.Contains(verb))
+            {
+                Say("a dialog is open");
+                return;
+            }
             switch (verb)
             {
                 case "show": break;

@@ -58,7 +58,8 @@ namespace PhoneDevice
                 if (ui.Pending == 0 && HttpWatch.InFlight == 0 && Environment.TickCount64 - ui.LastWork >= QuietMs) break;
             }
             string text = null;
-            ui.Invoke(() => text = Scan.Render());
+            try { ui.Invoke(() => text = Scan.Render()); }
+            catch (Exception e) { Console.WriteLine($"[error] {e}"); }
             return text + EndMarker + "\n";
         }
 

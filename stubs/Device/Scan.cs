@@ -68,7 +68,7 @@ namespace PhoneDevice
             Lines.Add("page: " + string.Join(" > ", chain.Select(p => p.GetType().Name)) + (flyout?.IsPresented == true ? " (menu open)" : ""));
             var nav = chain.OfType<NavigationPage>().LastOrDefault();
             if (nav != null && NavigationPage.GetHasNavigationBar(page))
-                Lines.Add($"title: {Esc(page.Title)}" + (flyout != null && !flyout.IsPresented ? " (menu)" : "") + (nav.StackDepth > 1 ? " (back)" : ""));
+                Lines.Add($"title: {Esc(page.Title)}" + (flyout != null && nav.StackDepth == 1 ? " (menu)" : "") + (nav.StackDepth > 1 ? " (back)" : ""));
             var tools = chain.SelectMany(p => p.ToolbarItems).ToList();
             if (tools.Count > 0) Lines.Add("toolbar: " + string.Join(" | ", tools.Select(t => Esc(t.Text))));
             foreach (var t in tools) Targets.Add((t.Text, t, null));
@@ -137,6 +137,7 @@ namespace PhoneDevice
                 case MediaElement m: line = $"media: {m.Source} ({m.CurrentState})"; break;
                 case CameraView: line = "camera: scanning"; break;
                 case ActivityIndicator { IsRunning: true }: line = "busy"; break;
+                case BoxView box when (box.Color.IsDefault ? box.BackgroundColor : box.Color) is var c && !c.IsDefault && c.A > 0: line = "box: " + c.ToHex(); break;
                 case SKCanvasView canvas: line = "canvas"; canvases.Add((lines, lines.Count, canvas)); break;
                 case ListView lv:
                     lines.Add(indent + "list" + (key == null ? "" : " " + key) + ":");
@@ -167,6 +168,8 @@ namespace PhoneDevice
                         Visit(ItemView(cards, cards.ItemTemplate, cardItems[cards.SelectedIndex]), indent + "  ", lines);
                     return;
             }
+            if (line == null && e is VisualElement ve && PhoneDisplay.Renderer(ve) is { } renderer)
+                line = $"view {e.GetType().Name}: {renderer.GetType().Name} {renderer.GetType().GetProperty("Control")?.GetValue(renderer)?.GetType().Name}".TrimEnd();
             if (line != null)
             {
                 var taps = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Select(r => r.NumberOfTapsRequired).DefaultIfEmpty(0).Min();
@@ -195,9 +198,17 @@ namespace PhoneDevice
             if (!views.TryGetValue(item, out var view))
             {
                 if (template is DataTemplateSelector selector) template = selector.SelectTemplate(item, owner);
-                view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
-                view.BindingContext = item;
-                view.Parent = owner;
+                try
+                {
+                    view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
+                    view.BindingContext = item;
+                    view.Parent = owner;
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine($"[error] {e}");
+                    view = new Label { Text = "(item not shown)" };
+                }
                 views[item] = view;
             }
             return view;

@@ -9,18 +9,13 @@ namespace Urho
     public class Application
     {
         public static Application Current { get; private set; }
-        public ApplicationOptions Options { get; }
         public UrhoContext Context { get; } = new UrhoContext();
         public Renderer Renderer { get; } = new Renderer();
         public Input Input { get; } = new Input();
         public ResourceCache ResourceCache { get; }
         internal Android.App.Activity Activity;
 
-        public Application(ApplicationOptions options)
-        {
-            Options = options;
-            ResourceCache = new ResourceCache(options?.ResourcePaths);
-        }
+        public Application(ApplicationOptions options) => ResourceCache = new ResourceCache(options?.ResourcePaths);
 
         protected virtual void Start() { }
         protected virtual void Stop() { }

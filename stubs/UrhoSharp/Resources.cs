@@ -4,7 +4,7 @@ using System.IO;
 
 namespace Urho
 {
-    public class Resource { public string Name { get; internal set; } public string Path { get; internal set; } }
+    public class Resource { public string Name { get; internal set; } }
     public class Model : Resource { }
     public class Material : Resource { }
 
@@ -18,7 +18,7 @@ namespace Urho
             foreach (var p in paths)
             {
                 var file = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets", p, name);
-                if (System.IO.File.Exists(file)) return new T { Name = name, Path = file };
+                if (System.IO.File.Exists(file)) return new T { Name = name };
             }
             return null;
         }

@@ -66,7 +66,7 @@ namespace Xamarin.Forms.Platform.Android
         public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
         public Color GetNamedColor(string name) => Color.Default;
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStore();
         public void OpenUriAction(Uri uri) => Console.WriteLine($"[browser] open {uri}");
         public void QuitApplication() => global::Android.App.ActivityThread.Current?.Finish();
 
@@ -112,6 +112,29 @@ namespace Xamarin.Forms.Platform.Android
                 _ => new Size(100, 100),
             };
             return new SizeRequest(size, size);
+        }
+    }
+
+    // The app's private files (image cache) under "isolated" in the device's data folder.
+    sealed class IsolatedStore : IIsolatedStorageFile
+    {
+        static string P(string path)
+        {
+            var data = System.Environment.GetEnvironmentVariable("DEVICE_DATA_DIR");
+            if (string.IsNullOrEmpty(data)) data = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "RalroLinDevice");
+            return Path.Combine(data, "isolated", path);
+        }
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(P(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(P(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(P(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(P(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(P(path)));
+            return Task.FromResult<Stream>(new FileStream(P(path), mode, access, share));
         }
     }
 

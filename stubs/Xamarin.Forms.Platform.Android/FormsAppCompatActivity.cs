@@ -64,6 +64,7 @@ namespace Xamarin.Forms.Platform.Android
         // Open dialogs (AlertArguments, PromptArguments, ActionSheetArguments), newest last.
         public static List<object> Dialogs { get; } = new();
         public static VisualElement Focused { get; private set; }
+        public static object Renderer(VisualElement element) => seen.TryGetValue(element, out var r) && r != element ? r : null;
 
         internal static void Show(Context activity, Application application)
         {

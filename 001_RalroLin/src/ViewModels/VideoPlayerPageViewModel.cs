@@ -84,7 +84,7 @@ namespace RalroLin.ViewModels
             PanUpdatedCommand = new DelegateCommand<PanUpdatedEventArgs>(OnGesture);
             MediaOpenedCommand = new DelegateCommand(MediaOpened);
             MediaEndedCommand = new DelegateCommand(MediaEnded);
-            GoToScannerPageCommand = new Command<bool>(GoToScannerPage);
+            GoToScannerPageCommand = new Command<object>(o => GoToScannerPage(Convert.ToBoolean(o)));
             ScreenTappedCommand = new Command<MediaElementState> (mes=> {
                 ScreenTapped(mes);
             });
