@@ -1,5 +1,5 @@
 // Stand-in for Akavache (BlobCache.UserAccount): one JSON file per key, with the time saved,
-// under cache/<ApplicationName>/ (or cache/) in the device's data folder.
+// under cache/ in the device's data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,7 +20,6 @@ namespace Akavache
 
     public static class BlobCache
     {
-        public static string ApplicationName { get; set; }
         public static IBlobCache UserAccount { get; } = new JsonFileCache();
     }
 
@@ -33,7 +32,7 @@ namespace Akavache
         {
             var data = Environment.GetEnvironmentVariable("DEVICE_DATA_DIR") is { Length: > 0 } d ? d
                 : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "RalroLinDevice");
-            var dir = Path.Combine(data, "cache", BlobCache.ApplicationName ?? "");
+            var dir = Path.Combine(data, "cache");
             Directory.CreateDirectory(dir);
             return Path.Combine(dir, Uri.EscapeDataString(key) + ".json");
         }

@@ -1,6 +1,4 @@
 // Stand-in for a person's hands on the phone: each command acts on the screen as shown, on the UI thread.
-using System;
-using System.Collections;
 using System.Linq;
 using ActivityThread = Android.App.ActivityThread;
 using GoogleVisionBarCodeScanner;
@@ -8,7 +6,6 @@ using CardsView = PanCardView.CardsView;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using CarouselView = Xamarin.Forms.CarouselView;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 

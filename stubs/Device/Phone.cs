@@ -35,6 +35,7 @@ namespace PhoneDevice
 
         public static string Start()
         {
+            AppDomain.CurrentDomain.UnhandledException += (s, e) => Console.WriteLine($"[error] {e.ExceptionObject}");
             DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
             ui = new UiThread();
             ui.Post(_ => ActivityThread.Start(Launcher()), null);

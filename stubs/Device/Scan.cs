@@ -1,7 +1,6 @@
 // Stand-in for the phone's screen: the shown pages as text, one line an element (visible ones only),
 // and what on it can be tapped, typed into, selected or swiped.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -14,7 +13,6 @@ using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
-using CarouselView = Xamarin.Forms.CarouselView;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 

@@ -1,5 +1,5 @@
 // Stand-in for Fusillade's request Priority.
 namespace Fusillade
 {
-    public enum Priority { Explicit, Speculative, Background, UserInitiated }
+    public enum Priority { UserInitiated }
 }

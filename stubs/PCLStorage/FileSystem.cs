@@ -7,20 +7,18 @@ using IO = System.IO;
 
 namespace PCLStorage
 {
-    public enum CreationCollisionOption { ReplaceExisting, OpenIfExists }
+    public enum CreationCollisionOption { ReplaceExisting }
     public enum ExistenceCheckResult { NotFound, FileExists, FolderExists }
-    public enum FileAccess { Read, ReadAndWrite }
+    public enum FileAccess { ReadAndWrite }
 
     public interface IFile
     {
-        string Name { get; }
         string Path { get; }
         Task<Stream> OpenAsync(FileAccess fileAccess);
     }
 
     public interface IFolder
     {
-        string Name { get; }
         string Path { get; }
         Task<ExistenceCheckResult> CheckExistsAsync(string name);
         Task<IFolder> CreateFolderAsync(string desiredName, CreationCollisionOption option);
@@ -47,17 +45,14 @@ namespace PCLStorage
     sealed class DiskFile : IFile
     {
         public DiskFile(string path) => Path = path;
-        public string Name => IO.Path.GetFileName(Path);
         public string Path { get; }
 
-        public Task<Stream> OpenAsync(FileAccess fileAccess) => Task.FromResult<Stream>(fileAccess == FileAccess.Read
-            ? File.OpenRead(Path) : new FileStream(Path, FileMode.Open, IO.FileAccess.ReadWrite));
+        public Task<Stream> OpenAsync(FileAccess fileAccess) => Task.FromResult<Stream>(new FileStream(Path, FileMode.Open, IO.FileAccess.ReadWrite));
     }
 
     sealed class DiskFolder : IFolder
     {
         public DiskFolder(string path) => Path = path;
-        public string Name => IO.Path.GetFileName(Path);
         public string Path { get; }
         string Child(string name) => IO.Path.Combine(Path, name);
 
@@ -68,7 +63,7 @@ namespace PCLStorage
         public Task<IFolder> CreateFolderAsync(string desiredName, CreationCollisionOption option)
         {
             var path = Child(desiredName);
-            if (option == CreationCollisionOption.ReplaceExisting && Directory.Exists(path)) Directory.Delete(path, true);
+            if (Directory.Exists(path)) Directory.Delete(path, true);
             Directory.CreateDirectory(path);
             return Task.FromResult<IFolder>(new DiskFolder(path));
         }
@@ -80,7 +75,7 @@ namespace PCLStorage
         public Task<IFile> CreateFileAsync(string desiredName, CreationCollisionOption option)
         {
             var path = Child(desiredName);
-            if (option == CreationCollisionOption.ReplaceExisting || !File.Exists(path)) File.Create(path).Dispose();
+            File.Create(path).Dispose();
             return Task.FromResult<IFile>(new DiskFile(path));
         }
 

@@ -65,10 +65,13 @@ namespace Prism.Navigation
             try
             {
                 var segments = name.Split('/', StringSplitOptions.RemoveEmptyEntries).Select(s => s.Split('?')[0]).ToArray();
+                var absolute = name.StartsWith("/") || _page == null;
+                var nav = _page?.Parent as NavigationPage;
+                if (!absolute && !(_page is FlyoutPage) && nav == null) throw new NotSupportedException($"relative navigation from {_page.GetType().Name}");
                 var page = await Build(segments, 0, p);
                 Page old = null;
                 IEnumerable<Page> from;
-                if (name.StartsWith("/") || _page == null)
+                if (absolute)
                 {
                     old = Application.Current.MainPage;
                     from = Tree(old, true);
@@ -81,12 +84,11 @@ namespace Prism.Navigation
                     flyout.Detail = page;
                     flyout.IsPresented = false;
                 }
-                else if (_page.Parent is NavigationPage nav)
+                else
                 {
                     from = Tree(nav.CurrentPage, true);
                     await nav.PushAsync(page);
                 }
-                else throw new NotSupportedException($"relative navigation from {_page.GetType().Name}");
                 Each<INavigationAware>(from, v => v.OnNavigatedFrom(p));
                 Each<INavigationAware>(Tree(page, true), v => v.OnNavigatedTo(p));
                 Each<IDestructible>(Tree(old, false), v => v.Destroy());

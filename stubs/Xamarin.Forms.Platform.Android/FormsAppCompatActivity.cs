@@ -154,6 +154,7 @@ namespace Xamarin.Forms.Platform.Android
                     fresh = true;
                     ve.IsPlatformEnabled = true;
                     ((IVisualElementController)ve).FocusChangeRequested += OnFocusChangeRequested;
+                    if (ve is FlyoutPage f) ((IFlyoutPageController)f).BackButtonPressed += (s, a) => { if (f.IsPresented) { f.IsPresented = false; a.Handled = true; } };
                     var type = Registrar.Registered.GetHandlerType(ve.GetType());
                     object renderer = null;
                     if (type != null && typeof(IVisualElementRenderer).IsAssignableFrom(type))
