@@ -1,4 +1,5 @@
 // Stand-in for a person's hands on the phone: each command acts on the screen as shown, on the UI thread.
+using System;
 using System.Linq;
 using ActivityThread = Android.App.ActivityThread;
 using GoogleVisionBarCodeScanner;

@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
 using Xamarin.Forms.Internals;

@@ -63,12 +63,11 @@ namespace Xamarin.Forms.Platform.Android
 
         // Open dialogs (AlertArguments, PromptArguments, ActionSheetArguments), newest last.
         public static List<object> Dialogs { get; } = new();
-        public static VisualElement Focused { get; private set; }
+        static VisualElement focused;
         public static object Renderer(VisualElement element) => seen.TryGetValue(element, out var r) && r != element ? r : null;
 
         internal static void Show(Context activity, Application application)
         {
-            if (app != null) MessagingCenter.Unsubscribe<Page, AlertArguments>(app, "Xamarin.SendAlert");
             context = activity;
             app = application;
             MessagingCenter.Subscribe<Page, AlertArguments>(app, "Xamarin.SendAlert", (p, a) => Dialogs.Add(a));
@@ -175,9 +174,9 @@ namespace Xamarin.Forms.Platform.Android
         static void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs args)
         {
             var element = (VisualElement)sender;
-            if (args.Focus && Focused != null && Focused != element) Focused.SetValue(VisualElement.IsFocusedPropertyKey, false);
-            if (args.Focus) Focused = element;
-            else if (Focused == element) Focused = null;
+            if (args.Focus && focused != null && focused != element) focused.SetValue(VisualElement.IsFocusedPropertyKey, false);
+            if (args.Focus) focused = element;
+            else if (focused == element) focused = null;
             element.SetValue(VisualElement.IsFocusedPropertyKey, args.Focus);
             args.Result = true;
         }

@@ -1,0 +1,279 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+using Akavache;
+using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
+using RalroLin.Droid.Services;
+using RalroLin.Interfaces;
+using RalroLin.Models;
+using RalroLin.Services;
+using Xamarin.Essentials;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace RalroLin.Tests
+{
+    public sealed class ServerFixture : IDisposable
+    {
+        public WebApplication App { get; } = Server.ServerHost.Start();
+        public string Url => App.Urls.First();
+        public void Dispose() => App.StopAsync().Wait();
+    }
+
+    // A fresh device data folder for each test, online; the server is shared by the class.
+    public abstract class DeviceTest : IDisposable
+    {
+        protected readonly string Dir = Path.Combine(Path.GetTempPath(), "ralrolin-" + Guid.NewGuid().ToString("N"));
+
+        protected DeviceTest()
+        {
+            Directory.CreateDirectory(Dir);
+            Environment.SetEnvironmentVariable("DEVICE_DATA_DIR", Dir);
+            Connectivity.SetNetworkAccess(NetworkAccess.Internet);
+        }
+
+        public void Dispose()
+        {
+            Connectivity.SetNetworkAccess(NetworkAccess.Internet);
+            try { Directory.Delete(Dir, true); } catch (IOException) { }
+        }
+
+        // The services as App.RegisterTypes joins them.
+        protected static ApiManager Manager(string url)
+        {
+            var options = new ServiceOptions { BaseUrl = url, Compression = DecompressionMethods.GZip | DecompressionMethods.Deflate };
+            return new ApiManager(new ApiService<IUserService>(options, new CustomHttpMessageHandler(options)));
+        }
+
+        protected static async Task<string> SignIn(ApiManager api)
+        {
+            var response = await api.SignIn(new Dictionary<string, object> { { "username", "FightCorona" }, { "password", "corona2020" } });
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            return (string)JObject.Parse(await response.Content.ReadAsStringAsync())["auth_token"];
+        }
+
+        protected static async Task Until(Func<bool> done)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done() && watch.Elapsed < TimeSpan.FromSeconds(10)) await Task.Delay(20);
+            Assert.True(done(), "timed out");
+        }
+    }
+
+    // Accepts connections and never answers; counts them.
+    sealed class SilentServer : IDisposable
+    {
+        readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+        readonly List<TcpClient> _clients = new List<TcpClient>();
+        public int Connections { get { lock (_clients) return _clients.Count; } }
+        public string Url => $"http://127.0.0.1:{((IPEndPoint)_listener.LocalEndpoint).Port}";
+
+        public SilentServer()
+        {
+            _listener.Start();
+            _ = Task.Run(async () =>
+            {
+                try { while (true) { var c = await _listener.AcceptTcpClientAsync(); lock (_clients) _clients.Add(c); } }
+                catch (Exception) { }
+            });
+        }
+
+        public void Dispose()
+        {
+            _listener.Stop();
+            lock (_clients) _clients.ForEach(c => c.Dispose());
+        }
+    }
+
+    public class ApiManagerRuleTests : DeviceTest, IClassFixture<ServerFixture>
+    {
+        readonly ServerFixture _server;
+        public ApiManagerRuleTests(ServerFixture server) => _server = server;
+
+        [Theory]
+        [InlineData(true)]  // offline when the manager is created
+        [InlineData(false)] // goes offline afterwards (ConnectivityChanged)
+        public async Task Offline_AnswersBadRequest_OnlineAgainReachesTheServer(bool offlineAtStart)
+        {
+            if (offlineAtStart) Connectivity.SetNetworkAccess(NetworkAccess.None);
+            var api = Manager(_server.Url);
+            Connectivity.SetNetworkAccess(NetworkAccess.None);
+
+            var response = await api.GetAll("pdf");
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+            Assert.Equal("There's not a network connection", await response.Content.ReadAsStringAsync());
+
+            Connectivity.SetNetworkAccess(NetworkAccess.Internet);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await api.GetAll("pdf")).StatusCode);
+        }
+
+        [Theory]
+        [InlineData(true)]  // the SecureStorage token wins over a stale Preferences one
+        [InlineData(false)] // a blank SecureStorage token falls back to Preferences
+        public async Task BearerToken_ComesFromSecureStorageThenPreferences(bool inSecureStorage)
+        {
+            var api = Manager(_server.Url);
+            var token = await SignIn(api);
+            await SecureStorage.SetAsync("oauth_token", inSecureStorage ? token : " ");
+            Preferences.Set("oauth_token", inSecureStorage ? "stale" : token);
+
+            var response = await api.GetAll("pdf");
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.NotEmpty(JArray.Parse(await response.Content.ReadAsStringAsync()));
+        }
+
+        [Fact]
+        public async Task LosingConnectivity_CancelsTheRunningRequest_AfterOneRetryWait()
+        {
+            using var silent = new SilentServer();
+            var api = Manager(silent.Url);
+            var call = api.GetAll("pdf");
+            await Until(() => silent.Connections == 1);
+            var watch = Stopwatch.StartNew();
+
+            Connectivity.SetNetworkAccess(NetworkAccess.None);
+
+            Assert.True(await Task.WhenAny(call, Task.Delay(8000)) == call, "the request kept running");
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => call);
+            Assert.InRange(watch.Elapsed, TimeSpan.FromSeconds(1.9), TimeSpan.FromSeconds(8));
+        }
+
+        [Fact]
+        public async Task TransportFailure_ReachesTheCaller()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var api = Manager($"http://127.0.0.1:{port}");
+
+            var error = await Assert.ThrowsAsync<Refit.ApiRequestException>(() => api.GetAll("pdf"));
+            Assert.IsType<HttpRequestException>(error.InnerException);
+        }
+    }
+
+    public class DataStoreRuleTests : DeviceTest, IClassFixture<ServerFixture>
+    {
+        const string Key = "pdf";
+        readonly ServerFixture _server;
+        public DataStoreRuleTests(ServerFixture server) => _server = server;
+
+        static Pdf Book(string id, string title) => new Pdf { Id = id, Title = title };
+        static List<Pdf> Cached() => BlobCache.UserAccount.GetObject<List<Pdf>>(Key).Wait();
+        static string Ids(IEnumerable<Pdf> pdfs) => string.Join(",", pdfs.Select(p => p.Id + ":" + p.Title));
+
+        [Fact]
+        public async Task AddUpdateDelete_ChangeEntities_AndRewriteTheWholeCache()
+        {
+            var store = new DataStore<Pdf>(Manager(_server.Url));
+
+            await store.AddItemAsync(Key, Book("1", "a"));
+            await store.AddItemAsync(Key, Book("2", "b"));
+            Assert.Equal("1:a,2:b", Ids(Cached()));
+
+            await store.UpdateItemAsync(Key, Book("1", "a2"));
+            Assert.Equal("2:b,1:a2", Ids(store.Entities));
+            Assert.Equal("2:b,1:a2", Ids(Cached()));
+
+            await store.UpdateItemAsync(Key, Book("3", "c"));
+            Assert.Equal("2:b,1:a2,3:c", Ids(Cached()));
+
+            await BlobCache.UserAccount.InsertObject(Key, new List<Pdf>());
+            await store.DeleteItemAsync(Key, "9");
+            Assert.Equal("2:b,1:a2,3:c", Ids(store.Entities));
+            Assert.Equal("2:b,1:a2,3:c", Ids(Cached()));
+
+            await store.DeleteItemAsync(Key, "1");
+            Assert.Equal("2:b,3:c", Ids(store.Entities));
+            Assert.Equal("2:b,3:c", Ids(Cached()));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task InitializeOffline_ReadsTheCacheOnly(bool cached)
+        {
+            if (cached) await BlobCache.UserAccount.InsertObject(Key, new List<Pdf> { Book("7", "kept") });
+            var store = new DataStore<Pdf>(Manager(_server.Url));
+
+            store.Initialize(Key, false);
+
+            Assert.Equal(cached, store.IsInitialized);
+            Assert.Equal(cached ? "7:kept" : "", Ids(store.Entities));
+        }
+
+        [Fact]
+        public async Task InitializeOnline_FetchesFromTheServer_OverTheCache()
+        {
+            var api = Manager(_server.Url);
+            await SecureStorage.SetAsync("oauth_token", await SignIn(api));
+            var expected = JArray.Parse(await (await api.GetAll(Key)).Content.ReadAsStringAsync()).Select(p => (string)p["Id"]).ToList();
+            await BlobCache.UserAccount.InsertObject(Key, new List<Pdf> { Book("old", "stale") });
+            var store = new DataStore<Pdf>(api);
+
+            store.Initialize(Key, true);
+
+            await Until(() => store.IsInitialized && store.Entities.Count == expected.Count);
+            Assert.Equal(expected, store.Entities.Select(p => p.Id));
+            Assert.All(store.Entities, p => Assert.False(string.IsNullOrEmpty(p.Title)));
+            Assert.Equal(expected, Cached().Select(p => p.Id));
+        }
+    }
+
+    public class FileProviderRuleTests : DeviceTest
+    {
+        // Where each provider keeps a user's files.
+        string Folder(bool android, string user) => android
+            ? Path.Combine(Dir, "sdcard", "." + (user ?? "pdfjs"))
+            : Path.Combine(Dir, "files", user ?? "vault");
+
+        static ILocalFileProvider Create(bool android) => android ? new LocalFileProviderService() : new NetStandardFileProviderService();
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task SaveThenExists_SecondSaveReplacesTheContent(bool android)
+        {
+            Preferences.Set("user_id", "u1");
+            var provider = Create(android);
+            var expected = Path.Combine(Folder(android, "u1"), "book.pdf");
+            var missing = android ? Path.Combine(Folder(android, "u1"), "other.pdf") : "";
+
+            Assert.Equal((false, android ? expected : ""), await provider.FileExists("book.pdf"));
+
+            var saved = await provider.SaveFileToDisk(new byte[] { 1, 2, 3 }, "book.pdf");
+            Assert.Equal(expected, saved);
+            Assert.Equal((true, expected), await provider.FileExists("book.pdf"));
+            Assert.Equal((false, missing), await provider.FileExists("other.pdf"));
+
+            Assert.Equal(expected, await provider.SaveFileToDisk(new MemoryStream(new byte[] { 9 }), "book.pdf"));
+            Assert.Equal(new byte[] { 9 }, File.ReadAllBytes(expected));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task Folder_FollowsTheStoredUserIdAtConstruction(bool android)
+        {
+            var guest = Create(android);
+            Preferences.Set("user_id", "u1");
+            var first = Create(android);
+            Preferences.Set("user_id", "u2");
+
+            Assert.Equal(Path.Combine(Folder(android, null), "a.pdf"), await guest.SaveFileToDisk(new byte[] { 1 }, "a.pdf"));
+            Assert.Equal(Path.Combine(Folder(android, "u1"), "a.pdf"), await first.SaveFileToDisk(new byte[] { 2 }, "a.pdf"));
+            Assert.False((await Create(android).FileExists("a.pdf")).Item1);
+            Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(Path.Combine(Folder(android, null), "a.pdf")));
+        }
+    }
+}
