@@ -141,7 +141,7 @@ namespace PhoneDevice
                     lines.Add(indent + "list" + (key == null ? "" : " " + key) + ":");
                     Lists.Add(lv);
                     Visit(((IListViewController)lv).HeaderElement, indent + "  ", lines);
-                    foreach (var cell in ((ITemplatedItemsView<Cell>)lv).TemplatedItems)
+                    foreach (var cell in ((ITemplatedItemsView<Cell>)lv).TemplatedItems is var t ? Enumerable.Range(0, t.Count).Select(i => t[i]) : null)
                         Item(cell is ViewCell vc ? vc.View : cell, lv.SelectedItem != null && cell.BindingContext == lv.SelectedItem, indent, lines);
                     return;
                 case ItemsView iv:

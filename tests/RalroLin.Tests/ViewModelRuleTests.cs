@@ -1,0 +1,413 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Akavache;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Prism.Navigation;
+using RalroLin.Models;
+using RalroLin.Services;
+using RalroLin.ViewModels;
+using Xamarin.CommunityToolkit.UI.Views;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace RalroLin.Tests
+{
+    // Answers every request with the set status and body; counts requests.
+    sealed class FakeApi : IDisposable
+    {
+        readonly WebApplication _app;
+        public int Status = 400, Requests;
+        public string Body = "{}";
+        public string Url => _app.Urls.First();
+
+        public FakeApi()
+        {
+            var builder = WebApplication.CreateBuilder();
+            builder.Logging.ClearProviders();
+            builder.WebHost.UseUrls("http://127.0.0.1:0");
+            _app = builder.Build();
+            _app.Run(async c =>
+            {
+                Interlocked.Increment(ref Requests);
+                c.Response.StatusCode = Status;
+                c.Response.ContentType = "application/json";
+                await c.Response.WriteAsync(Body);
+            });
+            _app.Start();
+        }
+
+        public void Dispose() => _app.StopAsync().Wait();
+    }
+
+    // Records where a view model navigates.
+    sealed class Nav : INavigationService
+    {
+        public readonly List<string> Names = new List<string>();
+        public Task NavigateAsync(string name, INavigationParameters parameters) { lock (Names) Names.Add(name); return Task.CompletedTask; }
+        public Task NavigateAsync(string name, params (string Key, object Value)[] parameters) => NavigateAsync(name, (INavigationParameters)null);
+        public Task GoBackAsync(INavigationParameters parameters) => NavigateAsync("back", parameters);
+    }
+
+    // The server, and a phone data folder signed in once as the principal user; each test's phone starts from a copy.
+    public sealed class SignedInPhone : IDisposable
+    {
+        readonly ServerFixture _server = new ServerFixture();
+        readonly string _root = Path.Combine(Path.GetTempPath(), "ralrolin-vm-" + Guid.NewGuid().ToString("N"));
+        readonly string _template;
+
+        public SignedInPhone()
+        {
+            _template = NewDir();
+            using var phone = new Phone(_server.Url, _template);
+            phone.SignIn();
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+            try { Directory.Delete(_root, true); } catch (IOException) { }
+        }
+
+        string NewDir() => Path.Combine(_root, Guid.NewGuid().ToString("N"));
+
+        public Phone Start(Action<string> edit = null)
+        {
+            var dir = NewDir();
+            foreach (var file in Directory.GetFiles(_template, "*", SearchOption.AllDirectories))
+            {
+                var to = Path.Combine(dir, Path.GetRelativePath(_template, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to);
+            }
+            edit?.Invoke(dir);
+            return new Phone(_server.Url, dir);
+        }
+    }
+
+    [CollectionDefinition(nameof(SignedInPhone))]
+    public class SignedInPhoneCollection : ICollectionFixture<SignedInPhone> { }
+
+    public class ViewModelRuleTests_Campaign : DeviceTest
+    {
+        [Theory]
+        [InlineData(5, 0, 0)] // neither swiping there nor tapping the instruction opens Login
+        [InlineData(6, 0, 1)] // the closing card: only tapping the instruction opens Login
+        [InlineData(7, 1, 1)] // the last card opens Login when reached, and on a tap
+        public async Task OnlyTheLastTwoCards_OpenLogin(int index, int bySwipe, int byTap)
+        {
+            var nav = new Nav();
+            var vm = new CoronaCampaignPageViewModel(null, nav, null);
+            Assert.Equal(8, vm.CoronaCampaignCollection.Count);
+
+            vm.SelectedIndex = index;
+            await Task.Delay(400);
+            Assert.Equal(Enumerable.Repeat("/LoginPage", bySwipe), nav.Names);
+
+            vm.InstructionCommand.Execute(null);
+            await Task.Delay(400);
+            Assert.Equal(Enumerable.Repeat("/LoginPage", bySwipe + byTap), nav.Names);
+        }
+    }
+
+    public class ViewModelRuleTests_Menu : DeviceTest
+    {
+        static readonly string[] Head = { "Book Library (K-12)", "Science Experiments", "Interactive Learning (AR)", "Programming For Everyone", "SWL TV", "Professional Courses" };
+
+        [Theory]
+        [InlineData("FightCorona", false, "")]
+        [InlineData("kofi.owusu", false, "Change Password")]
+        [InlineData("ama.mensah", true, "My Devices,Change Password")]
+        public async Task Entries_FollowTheStoredUser(string user, bool principal, string extra)
+        {
+            await SecureStorage.SetAsync("user_name", user);
+            Preferences.Set("is_principal_user", principal);
+
+            var vm = new CustomMasterPageViewModel(null, new Nav(), null, null);
+
+            await Until(() => vm.MenuItems != null);
+            var expected = Head.Concat(extra.Split(',', StringSplitOptions.RemoveEmptyEntries)).Concat(new[] { "Assessments", "Sign Out" });
+            Assert.Equal(expected, vm.MenuItems.Select(m => m.Title));
+        }
+    }
+
+    public class ViewModelRuleTests_Library : DeviceTest
+    {
+        static Pdf Book(string id, string level, int year, bool isNew = false) =>
+            new Pdf { Id = id, Title = id, Level = level, ReleaseDate = new DateTimeOffset(year, 1, 1, 0, 0, 0, TimeSpan.Zero), IsNewRelease = isNew };
+
+        static readonly Pdf[] Books =
+        {
+            Book("up", "UpperPrimary", 2020, true), Book("lp", "LowerPrimary", 2019), Book("ps", "PreSchool", 2021, true),
+            Book("ut1", "UpperTeens", 2018), Book("ut2", "UpperTeens", 2021), Book("lt", "LowerTeens", 2017),
+            Book("jhs", "JuniorHigh", 2016), Book("shs", "SHS", 2022, true), Book("ev", "Everyone", 2023)
+        };
+
+        static string Ids(IEnumerable<Pdf> pdfs) => string.Join(",", pdfs.Select(p => p.Id));
+
+        // The library as the reader leaves it: reload_data asks it to refresh.
+        static PDFLibraryPageViewModel Reload(PDFLibraryPageViewModel vm)
+        {
+            vm.OnNavigatedTo(new NavigationParameters { { "reload_data", true } });
+            return vm;
+        }
+
+        [Fact]
+        public async Task Shelves_ByLevel_SHS_AndNewReleasesNewestFirst()
+        {
+            using var api = new FakeApi { Status = 200, Body = JsonConvert.SerializeObject(Books) };
+            var vm = Reload(new PDFLibraryPageViewModel(null, null, null, Manager(api.Url)));
+
+            await Until(() => vm.SHSReaders.Count > 0);
+            Assert.Equal("shs,ps,up", Ids(vm.NewReleases));
+            Assert.Equal("ps", Ids(vm.PreSchoolReaders));
+            Assert.Equal("lp,up", Ids(vm.PrimaryReaders));
+            Assert.Equal("lt", Ids(vm.LowerTeenReaders));
+            Assert.Equal("ut2,ut1", Ids(vm.UpperTeenReaders));
+            Assert.Equal("jhs", Ids(vm.JHSReaders));
+            Assert.Equal("shs", Ids(vm.SHSReaders));
+        }
+
+        [Fact]
+        public async Task StaleCacheRefresh_KeepsTheDownloadedLocalPath()
+        {
+            using var api = new FakeApi { Status = 200, Body = JsonConvert.SerializeObject(Books) };
+            var manager = Manager(api.Url);
+            var vm = Reload(new PDFLibraryPageViewModel(null, null, null, manager));
+            await Until(() => vm.JHSReaders.Count > 0);
+
+            // What the reader does once the book is saved.
+            var book = vm.JHSReaders[0];
+            book.LocalPath = "/sdcard/.u1/jhs.pdf";
+            var store = new DataStore<Pdf>(manager);
+            store.Initialize("pdfs", false);
+            await store.UpdateItemAsync("pdfs", book);
+
+            // The cache entry is 31 days old; the server has a new title for the book.
+            var cacheFile = Path.Combine(Dir, "cache", "pdfs.json");
+            var entry = JObject.Parse(File.ReadAllText(cacheFile));
+            entry["Saved"] = DateTimeOffset.Now.AddDays(-31);
+            File.WriteAllText(cacheFile, entry.ToString());
+            var fresh = Books.Select(b => Book(b.Id, b.Level, b.ReleaseDate.Year, b.IsNewRelease)).ToList();
+            fresh.First(b => b.Id == "jhs").Title = "JHS v2";
+            api.Body = JsonConvert.SerializeObject(fresh);
+
+            Reload(vm);
+
+            await Until(() => vm.JHSReaders.FirstOrDefault()?.Title == "JHS v2");
+            Assert.Equal(2, api.Requests);
+            Assert.Equal("/sdcard/.u1/jhs.pdf", vm.JHSReaders[0].LocalPath);
+            Assert.All(vm.Pdfs.Where(p => p.Id != "jhs"), p => Assert.Null(p.LocalPath));
+            var cached = BlobCache.UserAccount.GetObject<List<Pdf>>("pdfs").Wait().First(p => p.Id == "jhs");
+            Assert.Equal(("JHS v2", "/sdcard/.u1/jhs.pdf"), (cached.Title, cached.LocalPath));
+        }
+    }
+
+    public class ViewModelRuleTests_VideoPlayer : DeviceTest
+    {
+        [Theory]
+        [InlineData(-12.5, 3, "Seeking (Left swipe): -0:12 (0:0)", 40)]
+        [InlineData(90, -10, "Seeking (Right swipe): +1:30 (0:0)", 40)]
+        [InlineData(5, -25, "Volume (Top swipe): 65%", 65)]
+        [InlineData(3, -80, "Volume (Top swipe): 100%", 100)]   // clamped at 100
+        [InlineData(-4, 50, "Volume (Bottom swipe): 0%", 0)]    // clamped at 0
+        [InlineData(10, 10, "", 40)]                            // neither mostly across nor mostly up/down
+        public void Pan_ReportsSeekOrVolume_AndAppliesOnlyTheVolume(double dx, double dy, string message, double volume)
+        {
+            var vm = new VideoPlayerPageViewModel(null, null, null) { Volume = 40, Message = "old" };
+
+            vm.PanUpdatedCommand.Execute(new PanUpdatedEventArgs(GestureStatus.Started, 1));
+            vm.PanUpdatedCommand.Execute(new PanUpdatedEventArgs(GestureStatus.Running, 1, dx, dy));
+            Assert.Equal(message, vm.Message);
+            Assert.Equal(40, vm.Volume);
+
+            vm.PanUpdatedCommand.Execute(new PanUpdatedEventArgs(GestureStatus.Completed, 1));
+            Assert.Equal("", vm.Message);
+            Assert.Equal(volume, vm.Volume);
+        }
+
+        [Theory]
+        [InlineData(true, null, "TFTFTFT")]  // the menu's intro ("HideILVideo"): the overlay shows at once
+        [InlineData(false, "IL", "FFTFTFT")] // an IL video: the overlay follows taps, pause and end
+        [InlineData(false, "DEXT", "FFFFFFF")] // any other video never shows it
+        public void ILOverlay_FollowsTheVideoAndPlayback(bool intro, string group, string expected)
+        {
+            var vm = new VideoPlayerPageViewModel(null, null, null);
+            vm.OnNavigatedTo(intro ? new NavigationParameters { { "HideILVideo", true } }
+                : new NavigationParameters { { "video", new Video { Title = "Lesson", Group = group, Url = "http://v/1.mp4" } } });
+            var seen = new List<bool> { vm.IsILIntroVideo };
+            void Step(Action action) { action(); seen.Add(vm.IsILIntroVideo); }
+
+            Step(vm.MediaOpenedCommand.Execute);
+            Step(() => vm.ScreenTappedCommand.Execute(MediaElementState.Playing));
+            Step(() => vm.ScreenTappedCommand.Execute(MediaElementState.Playing));
+            Step(() => vm.ScreenTappedCommand.Execute(MediaElementState.Paused));
+            Step(vm.MediaOpenedCommand.Execute);
+            Step(vm.MediaEndedCommand.Execute);
+
+            Assert.Equal(expected, string.Concat(seen.Select(s => s ? 'T' : 'F')));
+            Assert.Equal(intro ? "Intro to Interactive Learning" : "Lesson", vm.Title);
+        }
+    }
+
+    public class ViewModelRuleTests_Login : DeviceTest
+    {
+        Phone AtLogin(FakeApi api)
+        {
+            var phone = new Phone(api.Url, Dir);
+            phone.WaitFor("CoronaCampaignPage");
+            phone.Do("swipe 7", "ok", "type Username kofi.owusu", "type Password secret");
+            phone.WaitFor("page: LoginPage");
+            return phone;
+        }
+
+        [Theory]
+        [InlineData("{\"login_failure\":[\"Wrong password.\",\"Account locked.\"]}", "The following errors occured:\n  1. Wrong password.\n  2. Account locked.\n")]
+        [InlineData("{\"error\":\"invalid_grant\"}", "Unable to login\n")] // no login_failure list
+        [InlineData("<html>Bad Gateway</html>", "Unable to login\n")]      // not JSON at all
+        public void FailedSignIn_ShowsTheServersMessagesNumbered_ElseUnableToLogin(string body, string shown)
+        {
+            using var api = new FakeApi { Body = body };
+            using var phone = AtLogin(api);
+
+            phone.Do("tap Login");
+
+            Assert.Contains("dialog: Attention\n  " + shown + "  buttons: [Ok]", phone.WaitFor("dialog: Attention"));
+            Assert.Contains("page: LoginPage", phone.Do("ok"));
+        }
+
+        [Fact]
+        public void Offline_RefusesWithoutARequest_UntilBackOnline()
+        {
+            using var api = new FakeApi();
+            using var phone = AtLogin(api);
+
+            phone.Do("offline", "tap Login");
+            Assert.Contains("dialog: Attention\n  No Internet Access\n", phone.WaitFor("dialog: Attention"));
+            Assert.Equal(0, api.Requests);
+
+            phone.Do("ok", "online", "tap Login");
+            Assert.Contains("dialog: Attention\n  Unable to login\n", phone.WaitFor("dialog: Attention"));
+            Assert.Equal(1, api.Requests);
+        }
+    }
+
+    [Collection(nameof(SignedInPhone))]
+    public class ViewModelRuleTests_OnThePhone
+    {
+        readonly SignedInPhone _phones;
+        public ViewModelRuleTests_OnThePhone(SignedInPhone phones) => _phones = phones;
+
+        static void Edit(string file, Action<JObject> change)
+        {
+            var o = JObject.Parse(File.ReadAllText(file));
+            change(o);
+            File.WriteAllText(file, o.ToString());
+        }
+
+        // The phone's clock runs 14 hours ahead of UTC, so a local-time comparison would route wrongly.
+        [Theory]
+        [InlineData(false, 1, "CustomMasterPage > NavigationPage > PDFLibraryPage")]
+        [InlineData(false, -1, "CoronaCampaignPage")] // expired
+        [InlineData(true, 1, "CoronaCampaignPage")]   // blank token
+        public void Splash_SkipsLoginOnlyWithATokenThatHasNotExpired(bool blankToken, int expiresInHours, string page)
+        {
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Pacific/Kiritimati");
+            Phone phone;
+            try
+            {
+                phone = _phones.Start(dir =>
+                {
+                    Edit(Path.Combine(dir, "preferences.json"), o => o["oauth_token_expiry"] = DateTime.UtcNow.AddHours(expiresInHours).ToString("yyyy-MM-ddTHH:mm:ss.fffffff"));
+                    if (blankToken) Edit(Path.Combine(dir, "securestorage.json"), o => o["oauth_token"] = " ");
+                });
+            }
+            finally { Environment.SetEnvironmentVariable("TZ", zone); }
+
+            using (phone)
+            {
+                phone.WaitFor("page: " + page);
+                Assert.DoesNotContain(page.Contains("Campaign") ? "PDFLibraryPage" : "CoronaCampaignPage", phone.Output);
+            }
+        }
+
+        // The titles in the shown result list, in order.
+        static string[] Titles(string screen) => screen.Split('\n').SkipWhile(l => !l.StartsWith("list ItemsListView")).Skip(1)
+            .TakeWhile(l => l.StartsWith("  - ")).Select(l => l.Split(" | ")[1]).ToArray();
+
+        [Fact]
+        public void Search_IgnoresCase_EmptyFindsAll_NoneSaysSo()
+        {
+            using var phone = _phones.Start();
+            phone.WaitFor("PDFLibraryPage");
+            phone.Do("tap PDF Search");
+            phone.WaitFor("PDFSearchPage");
+            Assert.Equal(new[] { "Primary Science 5", "Integrated Science JHS 1" }, Titles(phone.Do("type Search SCIENCE")));
+            Assert.Equal(9, Titles(phone.Do("type Search")).Length);
+            var none = phone.Do("type Search zzz");
+            Assert.Contains("dialog: PRILENO Digital Library\n  No results found.\n", none);
+            Assert.Empty(Titles(none));
+
+            phone.Do("ok", "back", "menu", "tap Science Experiments");
+            phone.WaitFor("VideoLibraryPage");
+            phone.Do("tap Video Search");
+            phone.WaitFor("VideoSearchPage");
+            Assert.Equal(new[] { "Protocode 3: Loops", "Protocode 1: Hello, Robot", "Protocode 2: Variables" }, Titles(phone.Do("type Search PROTOCODE")));
+            Assert.Equal(8, Titles(phone.Do("type Search")).Length);
+            none = phone.Do("type Search zzz");
+            Assert.Contains("dialog: PRILENO Digital Library\n  No results found.\n", none);
+            Assert.Empty(Titles(none));
+        }
+
+        [Fact]
+        public void ILIntro_SkipShowsItAgain_DontShowAgainIsRemembered()
+        {
+            const string Intro = "NavigationPage > VideoPlayerPage", Scanner = "NavigationPage > ScannerPage";
+            using var phone = _phones.Start();
+            phone.WaitFor("PDFLibraryPage");
+
+            foreach (var button in new[] { "Skip", "Don't Show This Again" })
+            {
+                phone.Do("menu", "tap Interactive Learning (AR)");
+                var intro = phone.WaitFor(Intro);
+                Assert.Contains("button: Don't Show This Again\nbutton: Skip\n", intro);
+                phone.Do("tap " + button);
+                phone.WaitFor(Scanner);
+                phone.Do("cancel");
+            }
+
+            phone.Do("menu", "tap Interactive Learning (AR)");
+            phone.WaitFor(Scanner);
+            Assert.Equal(2, phone.Output.Split("VideoPlayerPage appears").Length - 1);
+        }
+
+        [Fact]
+        public void ScannedCode_ShowsTheNumberedResult_ThenOpensAR()
+        {
+            using var phone = _phones.Start();
+            phone.WaitFor("PDFLibraryPage");
+            phone.Do("menu", "tap Interactive Learning (AR)", "tap Skip");
+            phone.WaitFor("ScannerPage");
+            phone.Do("cancel");
+
+            phone.Do("scan Lesson 4: Rooms");
+            var result = phone.WaitFor("dialog: Result");
+
+            Assert.Contains("dialog: Result\n  1. Type : QRCode, Value : Lesson 4: Rooms\n  buttons: [OK]\n", result);
+            phone.Do("ok");
+            phone.WaitFor("page: AugmentedRealityPage");
+        }
+    }
+}
