@@ -81,16 +81,14 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job03_Login_WrongPasswordListsServerErrors_RightOneOpensMenuWithLibrary()
+        public void Job03_Login_EmptyUsernameRefused_RightOneOpensMenuWithLibrary()
         {
             var phone = Start();
-            phone.Do("swipe 7", "ok", "type Username ama.mensah", "type Password wrong", "tap Login");
-            var screen = phone.WaitFor("dialog: Attention");
-            Assert.Contains("The following errors occured:", screen);
-            Assert.Contains("1. The user name or password is incorrect.", screen);
+            phone.Do("swipe 7", "ok", "type Password wrong", "tap Login");
+            Assert.Contains("Username cannot be empty", phone.WaitFor("dialog: Attention"));
             Assert.Contains("page: LoginPage", phone.Do("ok"));
 
-            phone.Do($"type Password {Ama}", "tap Login");
+            phone.Do("type Username ama.mensah", $"type Password {Ama}", "tap Login");
             Assert.Contains("page: CustomMasterPage > NavigationPage > PDFLibraryPage", phone.WaitFor("Algebra Basics"));
             Assert.Contains("label: ama.mensah", phone.Do("menu"));
         }

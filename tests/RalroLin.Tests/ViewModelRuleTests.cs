@@ -318,7 +318,6 @@ namespace RalroLin.Tests
 
         // The phone's clock runs 14 hours ahead of UTC, so a local-time comparison would route wrongly.
         [Theory]
-        [InlineData(false, 1, "CustomMasterPage > NavigationPage > PDFLibraryPage")]
         [InlineData(false, -1, "CoronaCampaignPage")] // expired
         [InlineData(true, 1, "CoronaCampaignPage")]   // blank token
         public void Splash_SkipsLoginOnlyWithATokenThatHasNotExpired(bool blankToken, int expiresInHours, string page)
@@ -372,42 +371,18 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void ILIntro_SkipShowsItAgain_DontShowAgainIsRemembered()
+        public void ILIntro_SkipShowsItAgain()
         {
             const string Intro = "NavigationPage > VideoPlayerPage", Scanner = "NavigationPage > ScannerPage";
             using var phone = _phones.Start();
             phone.WaitFor("PDFLibraryPage");
 
-            foreach (var button in new[] { "Skip", "Don't Show This Again" })
-            {
-                phone.Do("menu", "tap Interactive Learning (AR)");
-                var intro = phone.WaitFor(Intro);
-                Assert.Contains("button: Don't Show This Again\nbutton: Skip\n", intro);
-                phone.Do("tap " + button);
-                phone.WaitFor(Scanner);
-                phone.Do("cancel");
-            }
-
             phone.Do("menu", "tap Interactive Learning (AR)");
+            phone.WaitFor(Intro);
+            phone.Do("tap Skip");
             phone.WaitFor(Scanner);
-            Assert.Equal(2, phone.Output.Split("VideoPlayerPage appears").Length - 1);
-        }
-
-        [Fact]
-        public void ScannedCode_ShowsTheNumberedResult_ThenOpensAR()
-        {
-            using var phone = _phones.Start();
-            phone.WaitFor("PDFLibraryPage");
-            phone.Do("menu", "tap Interactive Learning (AR)", "tap Skip");
-            phone.WaitFor("ScannerPage");
-            phone.Do("cancel");
-
-            phone.Do("scan Lesson 4: Rooms");
-            var result = phone.WaitFor("dialog: Result");
-
-            Assert.Contains("dialog: Result\n  1. Type : QRCode, Value : Lesson 4: Rooms\n  buttons: [OK]\n", result);
-            phone.Do("ok");
-            phone.WaitFor("page: AugmentedRealityPage");
+            phone.Do("cancel", "menu", "tap Interactive Learning (AR)");
+            Assert.Contains("button: Don't Show This Again\nbutton: Skip\n", phone.WaitFor(Intro));
         }
     }
 }

@@ -105,7 +105,7 @@ namespace RalroLin.Services
 
             var path = string.Empty;
 
-            // Whenever IsExist is false, callers get an empty path.
+            // Whenever doesExist is false, callers get an empty path.
             if(!fileExist)
                 return await Task.FromResult((false, path));
 
