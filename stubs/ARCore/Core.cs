@@ -1,4 +1,5 @@
-// Stand-in for ARCore's Java binding (Com.Google.AR.Core): the session reports what it is asked; no camera, so frames hold no hits, anchors or light estimate.
+// Stand-in for ARCore's Java binding (Com.Google.AR.Core): the session reports what it is asked; no camera, so frames hold
+// no anchors or light estimate, and a hit test meets a level floor 0.5 m below a camera that looks straight ahead.
 using System;
 using System.Collections.Generic;
 
@@ -11,7 +12,9 @@ namespace Com.Google.AR.Core
         public void Configure(Config config) => Console.WriteLine($"[arcore] configure {config}");
         public void Resume() => Console.WriteLine("[arcore] resume");
         public void Pause() => Console.WriteLine("[arcore] pause");
-        public Frame Update() => new Frame();
+        public void SetDisplayGeometry(int rotation, int widthPx, int heightPx) => (width, height) = (widthPx, heightPx);
+        public Frame Update() => new Frame(width, height);
+        int width, height;
     }
 
     public class Config
@@ -34,11 +37,23 @@ namespace Com.Google.AR.Core
     {
         public ICollection<Anchor> UpdatedAnchors { get; } = new List<Anchor>();
         public LightEstimate LightEstimate => null;
+        readonly int width, height;
 
+        internal Frame(int width, int height) => (this.width, this.height) = (width, height);
+
+        // A pinhole camera at the origin looking along -Z, its focal length the display's height in pixels;
+        // a point at or above the horizon sees no floor.
         public IList<HitResult> HitTest(float x, float y)
         {
             Console.WriteLine($"[arcore] hit test {x},{y}");
-            return new List<HitResult>();
+            var hits = new List<HitResult>();
+            float focal = height, dx = (x - width / 2f) / focal, dy = -(y - height / 2f) / focal;
+            if (dy < 0)
+            {
+                var distance = -0.5f / dy;
+                hits.Add(new HitResult { HitPose = new Pose(new[] { dx * distance, -0.5f, -distance }) });
+            }
+            return hits;
         }
     }
 

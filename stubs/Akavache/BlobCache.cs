@@ -25,7 +25,7 @@ namespace Akavache
 
     sealed class JsonFileCache : IBlobCache
     {
-        sealed class Entry { public DateTimeOffset Saved; public JToken Value; }
+        sealed class Entry { public DateTimeOffset Saved { get; set; } public JToken Value { get; set; } }
         static readonly object Gate = new object();
 
         static string PathOf(string key)

@@ -21,7 +21,7 @@ namespace PhoneDevice
             if (held.Pan != null) held.Pan.SendPanCompleted(held.View, 1);
             held = default;
             var s = Scan.Take();
-            if (PhoneDisplay.Dialogs.Count > 0 && new[] { "type", "swipe", "select", "menu", "pan", "doubletap" }.Contains(verb))
+            if (PhoneDisplay.Dialogs.Count > 0 && new[] { "type", "swipe", "select", "menu", "pan", "doubletap", "touch", "pinch" }.Contains(verb))
             {
                 Say("a dialog is open");
                 return;
@@ -49,6 +49,7 @@ namespace PhoneDevice
                 case "scan": Find<CameraView>(s)?.ShowCode(arg); break;
                 case "end": Find<MediaElement>(s)?.End(); break;
                 case "pan": Pan(s, arg); break;
+                case "touch": case "pinch": Fingers(s, verb, arg); break;
                 default: Say($"unknown command {verb}"); break;
             }
         }
@@ -190,6 +191,21 @@ namespace PhoneDevice
             held.Pan.SendPanStarted(view, 1);
             held.Pan.SendPan(view, d[0] / 2, d[1] / 2, 1);
             held.Pan.SendPan(view, d[0], d[1], 1);
+        }
+   
+        // "touch <view> <x> <y>" and "pinch <view> <dx>": fingers on a named game surface, in its pixels.
+        static void Fingers(Scan s, string verb, string arg)
+        {
+            var words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var numbers = words.Skip(1).Select(w => int.TryParse(w, out var v) ? v : (int?)null).ToArray();
+            var surface = s.Natives.FirstOrDefault(n => words.Length > 0 && Matches(n.Key, words[0], 1)).Native as Urho.Droid.UrhoSurfacePlaceholder;
+            if (surface == null || numbers.Length != (verb == "touch" ? 2 : 1) || numbers.Any(n => n == null))
+            {
+                Say(surface == null ? $"no game view \"{words.FirstOrDefault()}\" on screen" : verb == "touch" ? "touch needs <view> <x> <y>" : "pinch needs <view> <dx>");
+                return;
+            }
+            if (verb == "touch") surface.Touch(numbers[0].Value, numbers[1].Value);
+            else surface.Pinch(numbers[0].Value);
         }
     }
 }

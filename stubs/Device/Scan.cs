@@ -25,6 +25,7 @@ namespace PhoneDevice
         public readonly List<(string Key, Element Element, Span Span)> Targets = new();
         public readonly List<(string Key, InputView Input)> Inputs = new();
         public readonly List<Element> All = new(), Lists = new();
+        public readonly List<(string Key, object Native)> Natives = new();
         readonly List<(List<string> Lines, int At, SKCanvasView Canvas)> canvases = new();
         string lastLabel;
 
@@ -132,7 +133,7 @@ namespace PhoneDevice
                 case CachedImage c: line = "image: " + Source(c.Source); Targets.Add((Source(c.Source), e, null)); break;
                 case AnimationView a: line = "animation: " + a.Animation; break;
                 case WebView w: line = "web: " + ((w.Source as UrlWebViewSource)?.Url ?? (w.Source == null ? "" : "html")); break;
-                case MediaElement m: line = $"media: {m.Source} ({m.CurrentState})"; break;
+                case MediaElement m: line = $"media: {m.Source} ({m.CurrentState}) {(int)m.Position.TotalMinutes}:{m.Position.Seconds:00} volume {m.Volume * 100:0}%"; break;
                 case CameraView: line = "camera: scanning"; break;
                 case ActivityIndicator { IsRunning: true }: line = "busy"; break;
                 case BoxView box when (box.Color.IsDefault ? box.BackgroundColor : box.Color) is var c && !c.IsDefault && c.A > 0: line = "box: " + c.ToHex(); break;
@@ -166,13 +167,21 @@ namespace PhoneDevice
                         Visit(ItemView(cards, cards.ItemTemplate, cardItems[cards.SelectedIndex]), indent + "  ", lines);
                     return;
             }
+            object control = null;
             if (line == null && e is VisualElement ve && PhoneDisplay.Renderer(ve) is { } renderer)
-                line = $"view {e.GetType().Name}: {renderer.GetType().Name} {renderer.GetType().GetProperty("Control")?.GetValue(renderer)?.GetType().Name}".TrimEnd();
+            {
+                control = renderer.GetType().GetProperty("Control")?.GetValue(renderer);
+                line = $"view {e.GetType().Name}: {renderer.GetType().Name} {control?.GetType().Name}".TrimEnd();
+                (control as Android.Views.View)?.Layout(0, 0, (int)ve.Width, (int)ve.Height);
+                Natives.Add((key ?? e.GetType().Name, control));
+            }
             if (line != null)
             {
                 var taps = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Select(r => r.NumberOfTapsRequired).DefaultIfEmpty(0).Min();
                 lines.Add(indent + line + (taps == 1 ? " (tap)" : taps == 2 ? " (double tap)" : ""));
             }
+            foreach (var node in (control as Urho.Droid.UrhoSurfacePlaceholder)?.Shown ?? Enumerable.Empty<Urho.Node>())
+                lines.Add($"{indent}  scene: {node.Name} at ({node.Position}) scale {node.Scale.X:0.###}");
             foreach (var child in ((IElementController)e).LogicalChildren.ToList()) Visit(child, indent, lines);
         }
 
@@ -232,12 +241,11 @@ namespace PhoneDevice
         // Draws the canvas as the phone would and names the element its drawing surrounds.
         string Canvas(SKCanvasView canvas)
         {
-            var handler = typeof(SKCanvasView).GetField("PaintSurface", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(canvas) as Delegate;
             int w = (int)canvas.Width, h = (int)canvas.Height;
-            if (handler == null || w <= 0 || h <= 0) return "canvas";
+            if (w <= 0 || h <= 0) return "canvas";
             var info = new SKImageInfo(w, h);
             using var surface = SKSurface.Create(info);
-            handler.DynamicInvoke(canvas, new SKPaintSurfaceEventArgs(surface, info));
+            if (!canvas.Paint(surface, info)) return "canvas";
             using var bitmap = new SKBitmap(info);
             surface.ReadPixels(info, bitmap.GetPixels(), info.RowBytes, 0, 0);
             int x0 = w, y0 = h, x1 = -1, y1 = -1;

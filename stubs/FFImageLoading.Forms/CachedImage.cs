@@ -1,5 +1,5 @@
 // Stand-in for FFImageLoading.Forms (CachedImage, ICacheKeyFactory): an image view that keeps its
-// sources and asks its CacheKeyFactory for the cache key of each source it is given.
+// sources; nothing is downloaded or cached, so its CacheKeyFactory is kept and not asked.
 using System.Collections.Generic;
 using Xamarin.Forms;
 
@@ -12,14 +12,12 @@ namespace FFImageLoading.Forms
 
     public class CachedImage : View
     {
-        public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(CachedImage), null, propertyChanged: (b, o, n) => ((CachedImage)b).UpdateKey());
+        public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(CachedImage));
         public static readonly BindableProperty LoadingPlaceholderProperty = BindableProperty.Create(nameof(LoadingPlaceholder), typeof(ImageSource), typeof(CachedImage));
         public static readonly BindableProperty ErrorPlaceholderProperty = BindableProperty.Create(nameof(ErrorPlaceholder), typeof(ImageSource), typeof(CachedImage));
         public static readonly BindableProperty DownsampleToViewSizeProperty = BindableProperty.Create(nameof(DownsampleToViewSize), typeof(bool), typeof(CachedImage), false);
         public static readonly BindableProperty AspectProperty = BindableProperty.Create(nameof(Aspect), typeof(Aspect), typeof(CachedImage), Aspect.AspectFit);
         public static readonly BindableProperty CacheKeyFactoryProperty = BindableProperty.Create(nameof(CacheKeyFactory), typeof(ICacheKeyFactory), typeof(CachedImage));
-
-        string cacheKey;
 
         public ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
         public ImageSource LoadingPlaceholder { get => (ImageSource)GetValue(LoadingPlaceholderProperty); set => SetValue(LoadingPlaceholderProperty, value); }
@@ -28,16 +26,5 @@ namespace FFImageLoading.Forms
         public Aspect Aspect { get => (Aspect)GetValue(AspectProperty); set => SetValue(AspectProperty, value); }
         public ICacheKeyFactory CacheKeyFactory { get => (ICacheKeyFactory)GetValue(CacheKeyFactoryProperty); set => SetValue(CacheKeyFactoryProperty, value); }
         public List<Work.ITransformation> Transformations { get; set; } = new List<Work.ITransformation>();
-
-        protected override void OnBindingContextChanged()
-        {
-            base.OnBindingContextChanged();
-            UpdateKey();
-        }
-
-        void UpdateKey()
-        {
-            if (Source != null) cacheKey = CacheKeyFactory?.GetKey(Source, BindingContext);
-        }
     }
 }

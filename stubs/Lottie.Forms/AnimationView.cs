@@ -1,4 +1,4 @@
-// Stand-in for Lottie.Forms (AnimationView): loads the named animation JSON from the app's assets
+// Stand-in for Lottie.Forms (AnimationView): looks for the named animation JSON in the app's assets
 // when Animation is set and reports one that is missing; nothing is played.
 using System;
 using System.IO;
@@ -15,8 +15,6 @@ namespace Lottie.Forms
         public static readonly BindableProperty RepeatCountProperty = BindableProperty.Create(nameof(RepeatCount), typeof(int), typeof(AnimationView), 0);
         public static readonly BindableProperty SpeedProperty = BindableProperty.Create(nameof(Speed), typeof(float), typeof(AnimationView), 1f);
 
-        string json;
-
         public string Animation { get => (string)GetValue(AnimationProperty); set => SetValue(AnimationProperty, value); }
         public RepeatMode RepeatMode { get => (RepeatMode)GetValue(RepeatModeProperty); set => SetValue(RepeatModeProperty, value); }
         public int RepeatCount { get => (int)GetValue(RepeatCountProperty); set => SetValue(RepeatCountProperty, value); }
@@ -24,11 +22,8 @@ namespace Lottie.Forms
 
         void Load(string name)
         {
-            json = null;
             if (string.IsNullOrEmpty(name)) return;
-            var path = Path.Combine(AppContext.BaseDirectory, "Assets", name);
-            if (File.Exists(path)) json = File.ReadAllText(path);
-            else Console.WriteLine($"[lottie] missing animation {name}");
+            if (!File.Exists(Path.Combine(AppContext.BaseDirectory, "Assets", name))) Console.WriteLine($"[lottie] missing animation {name}");
         }
     }
 }

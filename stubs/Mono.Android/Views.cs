@@ -7,13 +7,14 @@ namespace Android.Views
 {
     public class View : Java.Lang.Object
     {
-        IOnLongClickListener longClickListener;
-
         public View(Context context) => Context = context;
         public Context Context { get; }
         public ViewGroup Parent { get; internal set; }
         public bool LongClickable { get; set; }
-        public void SetOnLongClickListener(IOnLongClickListener l) => longClickListener = l;
+        public int Width { get; private set; }
+        public int Height { get; private set; }
+        public void Layout(int l, int t, int r, int b) => (Width, Height) = (r - l, b - t);
+        public void SetOnLongClickListener(IOnLongClickListener l) { }
 
         public interface IOnLongClickListener
         {

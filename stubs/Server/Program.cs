@@ -104,8 +104,6 @@ namespace Server
             });
             app.MapGet("/api/{key}", (string key, HttpRequest r) => Caller(r) == null ? Results.Unauthorized()
                 : lists.TryGetValue(key.TrimEnd('s'), out var list) ? Results.Json(new JsonArray(list.Select(x => Absolute(x, r)).ToArray())) : Results.NotFound());
-            app.MapGet("/api/{key}/{id}", (string key, string id, HttpRequest r) => Caller(r) == null ? Results.Unauthorized()
-                : lists.TryGetValue(key.TrimEnd('s'), out var list) && list.FirstOrDefault(x => (string)x["Id"] == id) is JsonNode n ? Results.Json(Absolute(n, r)) : Results.NotFound());
             app.MapPost("/api/accounts/changepassword", (PasswordChange c, HttpRequest r) =>
             {
                 var u = Caller(r);

@@ -1,5 +1,5 @@
-// Stand-in for SkiaSharp.Views.Forms (SKCanvasView, SKPaintSurfaceEventArgs): InvalidateSurface
-// draws through PaintSurface on a SkiaSharp raster surface of the view's size.
+// Stand-in for SkiaSharp.Views.Forms (SKCanvasView, SKPaintSurfaceEventArgs): the phone draws each
+// canvas through PaintSurface on a SkiaSharp raster surface of the view's size when it shows the screen.
 using System;
 using Xamarin.Forms;
 
@@ -23,12 +23,14 @@ namespace SkiaSharp.Views.Forms
 
         public SKSize CanvasSize => new SKSize(Math.Max(1, (int)Width), Math.Max(1, (int)Height));
 
-        public void InvalidateSurface()
+        public void InvalidateSurface() { }
+
+        // The phone's hook: draws the canvas onto the surface given; false when nothing draws it.
+        public bool Paint(SKSurface surface, SKImageInfo info)
         {
-            var size = CanvasSize;
-            var info = new SKImageInfo((int)size.Width, (int)size.Height);
-            using var surface = SKSurface.Create(info);
-            PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface, info));
+            if (PaintSurface == null) return false;
+            PaintSurface(this, new SKPaintSurfaceEventArgs(surface, info));
+            return true;
         }
     }
 }

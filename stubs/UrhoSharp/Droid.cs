@@ -1,6 +1,6 @@
 // Stand-in for UrhoSharp's Android host (Urho.Droid): the surface view that runs an Urho application, and the ARCore component.
 using System;
-using System.Threading;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Com.Google.AR.Core;
 
@@ -13,20 +13,17 @@ namespace Urho.Droid
 
     public class UrhoSurfacePlaceholder : Android.Views.ViewGroup
     {
-        readonly Android.App.Activity activity;
         Application app;
 
-        internal UrhoSurfacePlaceholder(Android.App.Activity activity) : base(activity) { this.activity = activity; }
+        internal UrhoSurfacePlaceholder(Android.App.Activity activity) : base(activity) { }
 
-        // Runs Start on the calling thread; the caller's synchronization context is put back afterwards.
+        // Starts the application on its own thread and returns once its Start has run.
         public Task<T> Show<T>(ApplicationOptions options) where T : Application
         {
-            var context = SynchronizationContext.Current;
             var t = (T)Activator.CreateInstance(typeof(T), options);
             app = t;
             Console.WriteLine($"[urho] start {typeof(T).Name}");
-            try { t.Run(activity); }
-            finally { SynchronizationContext.SetSynchronizationContext(context); }
+            t.Run(this);
             return Task.FromResult(t);
         }
 
@@ -36,6 +33,40 @@ namespace Urho.Droid
             app = null;
             Console.WriteLine("[urho] stop");
         }
+
+        // The phone's hooks: a finger down and up at a point; two fingers from the centre moving
+        // dx pixels apart over four updates, then lifting; the nodes the renderer shows from files.
+        public void Touch(int x, int y)
+        {
+            app?.Invoke(() => app.Input.Begin(x, y));
+            app?.Invoke(() => app.Input.End(0));
+        }
+
+        public void Pinch(int dx)
+        {
+            int x = Width / 2, y = Height / 2;
+            app?.Invoke(() =>
+            {
+                app.Input.Begin(x - 50, y);
+                app.Input.Begin(x + 50, y);
+            });
+            for (var step = 1; step <= 4; step++)
+            {
+                var d = dx * step / 8;
+                app?.Invoke(() =>
+                {
+                    app.Input.Move(0, x - 50 - d, y);
+                    app.Input.Move(1, x + 50 + d, y);
+                });
+            }
+            app?.Invoke(() =>
+            {
+                app.Input.End(1);
+                app.Input.End(0);
+            });
+        }
+
+        public IEnumerable<Node> Shown => app?.Renderer.Viewport?.Scene?.Instantiated ?? new List<Node>();
     }
 
     public class ARCoreComponent : Component
@@ -44,15 +75,21 @@ namespace Urho.Droid
         public event Action<Frame> ARFrameUpdated;
         public event Action<Config> ConfigRequested;
 
-        // Starts its own session and hands on its first frame.
+        // Starts its own session and hands on a frame at each update.
         public void Run(Camera camera)
         {
-            Session = new Session(Application.Current?.Activity);
+            var app = Application.Current;
+            Session = new Session(app?.Surface.Context);
             var config = new Config(Session);
             ConfigRequested?.Invoke(config);
             Session.Configure(config);
             Session.Resume();
-            ARFrameUpdated?.Invoke(Session.Update());
+            if (app == null) return;
+            app.Updated += () =>
+            {
+                Session.SetDisplayGeometry(0, app.Surface.Width, app.Surface.Height);
+                ARFrameUpdated?.Invoke(Session.Update());
+            };
         }
     }
 }

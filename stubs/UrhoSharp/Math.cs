@@ -8,21 +8,13 @@ namespace Urho
         public float X, Y, Z;
         public Vector3(float x, float y, float z) { X = x; Y = y; Z = z; }
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-        public override string ToString() => $"{X} {Y} {Z}";
+        public override string ToString() => $"{X:0.##}, {Y:0.##}, {Z:0.##}";
     }
 
+    // Rotation is not kept: nothing is drawn.
     public struct Quaternion
     {
-        public float W, X, Y, Z;
-        // Euler angles in degrees, applied Y, X, Z.
-        public Quaternion(float x, float y, float z)
-        {
-            double r = Math.PI / 360, sx = Math.Sin(x * r), cx = Math.Cos(x * r), sy = Math.Sin(y * r), cy = Math.Cos(y * r), sz = Math.Sin(z * r), cz = Math.Cos(z * r);
-            W = (float)(cy * cx * cz + sy * sx * sz);
-            X = (float)(cy * sx * cz + sy * cx * sz);
-            Y = (float)(sy * cx * cz - cy * sx * sz);
-            Z = (float)(cy * cx * sz - sy * sx * cz);
-        }
+        public Quaternion(float x, float y, float z) { }
     }
 
     public struct IntVector2

@@ -21,25 +21,13 @@ namespace Urho
         public Vector3 Position { get; set; }
         public Quaternion Rotation { get; set; } = new Quaternion(0, 0, 0);
         public Vector3 Scale { get; set; } = new Vector3(1, 1, 1);
-        public Vector3 Direction { get; private set; }
-        public List<Node> Children { get; } = new List<Node>();
-        public List<Component> Components { get; } = new List<Component>();
 
-        public Node CreateChild(string name = null)
-        {
-            var child = new Node { Name = name };
-            Children.Add(child);
-            return child;
-        }
+        public Node CreateChild(string name = null) => new Node { Name = name };
 
-        public T CreateComponent<T>() where T : Component, new()
-        {
-            var c = new T { Node = this };
-            Components.Add(c);
-            return c;
-        }
+        public T CreateComponent<T>() where T : Component, new() => new T { Node = this };
 
-        public void SetDirection(Vector3 direction) => Direction = direction;
+        // Light direction is not kept: nothing is lit.
+        public void SetDirection(Vector3 direction) { }
         public void SetScale(float scale) => Scale = new Vector3(scale, scale, scale);
 
         public Task RunActionsAsync(params FiniteTimeAction[] actions)
@@ -51,6 +39,8 @@ namespace Urho
 
     public class Scene : Node
     {
+        internal readonly List<Node> Instantiated = new List<Node>();
+
         public Scene(UrhoContext context) { }
 
         // Scene content is not read: the node stands for the prefab the file holds.
@@ -60,6 +50,7 @@ namespace Urho
             var node = CreateChild(file.Name);
             node.Position = position;
             node.Rotation = rotation;
+            Instantiated.Add(node);
             return node;
         }
     }
@@ -95,15 +86,15 @@ namespace Urho
 
     public class Viewport
     {
-        public Scene Scene { get; }
-        public Camera Camera { get; }
-        public Viewport(UrhoContext context, Scene scene, Camera camera, RenderPath renderPath) { Scene = scene; Camera = camera; }
+        internal readonly Scene Scene;
+        public Viewport(UrhoContext context, Scene scene, Camera camera, RenderPath renderPath) { Scene = scene; }
     }
 
+    // Shows the scene of viewport 0 to the phone.
     public class Renderer
     {
-        readonly Dictionary<uint, Viewport> viewports = new Dictionary<uint, Viewport>();
+        internal Viewport Viewport;
         public int ShadowMapSize { get; set; } = 1024;
-        public void SetViewport(uint index, Viewport viewport) => viewports[index] = viewport;
+        public void SetViewport(uint index, Viewport viewport) { if (index == 0) Viewport = viewport; }
     }
 }

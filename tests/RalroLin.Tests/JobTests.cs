@@ -203,7 +203,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job11_VideoPlayer_Plays_Shares_PanMessages_LeavingReportsSession()
+        public void Job11_VideoPlayer_Plays_Shares_PansVolumeAndSeek_LeavingReportsSession()
         {
             var phone = SignedIn();
             phone.Do("menu", "tap Science Experiments");
@@ -212,8 +212,11 @@ namespace RalroLin.Tests
             Assert.Contains("title: Floating and Sinking (back)", player);
             Assert.Contains("/files/FloatingAndSinking.mp4 (Playing)", player);
             Assert.Contains("[share] PRILENO Learn App Hi! I'm learning so much watching 'Floating and Sinking'", phone.Do("tap Share"));
-            Assert.Contains("label: Volume (Top swipe):", phone.Do("pan 0 -100"));
-            Assert.Contains("label: Seeking (Right swipe): +", phone.Do("pan 200 0"));
+            Assert.Contains("(Playing) 0:0", player);
+            Assert.Contains("volume 100%", player);
+            Assert.Contains("label: Volume (Bottom swipe): 50%", phone.Do("pan 0 50"));
+            Assert.Contains("label: Seeking (Right swipe): +3:20", phone.Do("pan 200 0"));
+            Assert.Matches(@"\(Playing\) 3:2\d volume 50%", phone.Do("show"));
             var back = phone.Do("back");
             Assert.Contains("[appcenter] event EndVideoSession {Video Name=Floating and Sinking", back);
             Assert.Contains("page: CustomMasterPage > NavigationPage > VideoLibraryPage", back);
@@ -324,7 +327,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job19_ArPage_GameStarts_RestartGameAndTracking_ScanButtonLeaves()
+        public void Job19_ArPage_GameStarts_Restarts_TouchPlaces_PinchScales_LeavingStops()
         {
             var phone = SignedIn();
             phone.Do("menu", "tap Interactive Learning", "tap Skip", "answer Ok", "scan HOUSE-01");
@@ -336,7 +339,11 @@ namespace RalroLin.Tests
             var restart = phone.Do("tap \\uf01e");
             Assert.Matches(@"\[urho\] stop\n[\s\S]*\[urho\] start Game\n[\s\S]*\[speech\] Hello there!", restart);
             Assert.Matches(@"\[arcore\] pause\n\[arcore\] resume", phone.Do("tap \\uf021"));
-            Assert.Contains("title: Scan the QR Code", phone.Do("tap \\uf029"));
+            Assert.Contains("scene: Objects/Scene.xml at (0, -0.5, 1.78) scale 0.1\n", phone.Do("touch ARView 180 500"));
+            Assert.Contains("scene: Objects/Scene.xml at (0, -0.5, 1.78) scale 0.12\n", phone.Do("pinch ARView 200"));
+            var left = phone.Do("tap \\uf029");
+            Assert.Contains("[urho] stop", left);
+            Assert.Contains("title: Scan the QR Code", left);
         }
 
         [Fact]

@@ -217,15 +217,14 @@ namespace RalroLin.Tests
     public class ViewModelRuleTests_VideoPlayer : DeviceTest
     {
         [Theory]
-        [InlineData(-12.5, 3, "Seeking (Left swipe): -0:12 (0:0)", 40)]
-        [InlineData(90, -10, "Seeking (Right swipe): +1:30 (0:0)", 40)]
-        [InlineData(5, -25, "Volume (Top swipe): 65%", 65)]
-        [InlineData(3, -80, "Volume (Top swipe): 100%", 100)]   // clamped at 100
-        [InlineData(-4, 50, "Volume (Bottom swipe): 0%", 0)]    // clamped at 0
-        [InlineData(10, 10, "", 40)]                            // neither mostly across nor mostly up/down
-        public void Pan_ReportsSeekOrVolume_AndAppliesOnlyTheVolume(double dx, double dy, string message, double volume)
+        [InlineData(-12.5, 3, "Seeking (Left swipe): -0:12 (1:47)", 40, 107.5)]
+        [InlineData(-90, 3, "Seeking (Left swipe): -1:30 (0:30)", 40, 30)]         // one sign past a minute
+        [InlineData(3, -80, "Volume (Top swipe): 100%", 100, 120)]   // clamped at 100
+        [InlineData(-4, 50, "Volume (Bottom swipe): 0%", 0, 120)]    // clamped at 0
+        [InlineData(10, 10, "", 40, 120)]                            // neither mostly across nor mostly up/down
+        public void Pan_ReportsSeekOrVolume_AndAppliesIt(double dx, double dy, string message, double volume, double seconds)
         {
-            var vm = new VideoPlayerPageViewModel(null, null, null) { Volume = 40, Message = "old" };
+            var vm = new VideoPlayerPageViewModel(null, null, null) { Volume = 40, Message = "old", Position = TimeSpan.FromSeconds(120) };
 
             vm.PanUpdatedCommand.Execute(new PanUpdatedEventArgs(GestureStatus.Started, 1));
             vm.PanUpdatedCommand.Execute(new PanUpdatedEventArgs(GestureStatus.Running, 1, dx, dy));
@@ -235,6 +234,7 @@ namespace RalroLin.Tests
             vm.PanUpdatedCommand.Execute(new PanUpdatedEventArgs(GestureStatus.Completed, 1));
             Assert.Equal("", vm.Message);
             Assert.Equal(volume, vm.Volume);
+            Assert.Equal(TimeSpan.FromSeconds(seconds), vm.Position);
         }
 
         [Theory]

@@ -101,11 +101,9 @@ namespace RalroLin.ViewModels
             // PDF is read here without a check, so this assumes OnNavigatedTo received a "pdf"
             // parameter.
             _stopwatch.Stop();
-            // Only the Minutes component of Elapsed is reported: a 1 h 5 min session shows as "5
-            // Mins".
             Analytics.TrackEvent("EndReadingSession", new Dictionary<string, string>
             {
-                {"Book Name", PDF.Title},{"Read Duration", $"{_stopwatch.Elapsed.Minutes} Mins"}
+                {"Book Name", PDF.Title},{"Read Duration", $"{(int) _stopwatch.Elapsed.TotalMinutes} Mins"}
             });
         }
 

@@ -24,8 +24,7 @@ namespace RalroLin.ViewModels
         readonly Stopwatch _stopwatch;
         
         /// <summary>
-        /// Target seek position in milliseconds; it is never updated from the gesture, so seeking
-        /// messages always show the same base.
+        /// Target seek position in milliseconds: the player's position plus the drag.
         /// </summary>
         long _finalTime;
 
@@ -48,6 +47,9 @@ namespace RalroLin.ViewModels
 
         [Reactive]
         public double Volume { get; set; }
+
+        [Reactive]
+        public TimeSpan Position { get; set; }
 
         #endregion
 
@@ -79,6 +81,7 @@ namespace RalroLin.ViewModels
             : base(deviceService, navigationService, pageDialogService)
         {
             _stopwatch = new Stopwatch();
+            Volume = 100;
 
             ShareCommand = new DelegateCommand(Share);
             PanUpdatedCommand = new DelegateCommand<PanUpdatedEventArgs>(OnGesture);
@@ -187,12 +190,10 @@ namespace RalroLin.ViewModels
             
             _stopwatch.Stop();
             
-            // Elapsed.Minutes is the minutes component only, so 75 minutes of watching is reported
-            // as 15 Mins.
             Analytics.TrackEvent("EndVideoSession", new System.Collections.Generic.Dictionary<string, string>
             {
                 { "Video Name", Video.Title },
-                { "Watch Duration", $"{_stopwatch.Elapsed.Minutes} Mins" }
+                { "Watch Duration", $"{(int) _stopwatch.Elapsed.TotalMinutes} Mins" }
             });
         }
 
@@ -212,12 +213,11 @@ namespace RalroLin.ViewModels
 
         string FormatSeekingMessage(long timeDiff, long finalTime, Direction direction)
         {
-            // Minutes and seconds are components, so a left swipe of −90000 ms shows as "-−1:30"
-            // because the sign of Minutes is kept while seconds use Abs.
+            // The direction gives the sign, so minutes and seconds are printed without their own.
             var timeDiffTimeSpan = TimeSpan.FromMilliseconds((double) (decimal) timeDiff);
             var finalTimeTimeSpan = TimeSpan.FromMilliseconds((double) (decimal) finalTime);
             var directionSign = direction == Direction.Right ? "+" : "-";
-            return $"Seeking ({direction} swipe): {directionSign}{timeDiffTimeSpan.Minutes}:{Math.Abs(timeDiffTimeSpan.Seconds)} ({finalTimeTimeSpan.Minutes}:{Math.Abs(finalTimeTimeSpan.Seconds)})";
+            return $"Seeking ({direction} swipe): {directionSign}{Math.Abs(timeDiffTimeSpan.Minutes)}:{Math.Abs(timeDiffTimeSpan.Seconds)} ({finalTimeTimeSpan.Minutes}:{Math.Abs(finalTimeTimeSpan.Seconds)})";
         }
 
         string FormatVolumeMessage(int volume, Direction direction)
@@ -260,6 +260,7 @@ namespace RalroLin.ViewModels
                         // One pixel of drag equals one second: TotalX of −12.5 gives a timeDiff of
                         // −12500 ms.
                         var timeDiff = Convert.ToInt64(e.TotalX * 1000);
+                        _finalTime = (long) Position.TotalMilliseconds + timeDiff;
                         if (!WillOverflow)
                         {
                             Message = FormatSeekingMessage(timeDiff, _finalTime, Direction.Left);
@@ -269,6 +270,7 @@ namespace RalroLin.ViewModels
                     else if (e.TotalX > 0 && Math.Abs(e.TotalX) > Math.Abs(e.TotalY))
                     {
                         var timeDiff = Convert.ToInt64(e.TotalX * 1000);
+                        _finalTime = (long) Position.TotalMilliseconds + timeDiff;
                         if (!WillOverflow)
                         {
                             Message = FormatSeekingMessage(timeDiff, _finalTime, Direction.Right);
@@ -299,11 +301,14 @@ namespace RalroLin.ViewModels
                     Message = string.Empty;
                     break;
                 case GestureStatus.Completed:
-                    // Only volume is applied on completion; the seek flag is reset without
-                    // changing playback position.
                     if (_volumeChanged && Volume != _finalVolume)
                     {
                         Volume = _finalVolume;
+                    }
+
+                    if (_timeChanged)
+                    {
+                        Position = TimeSpan.FromMilliseconds(_finalTime);
                     }
 
                     Message = string.Empty;

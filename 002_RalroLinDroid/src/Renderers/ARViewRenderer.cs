@@ -46,6 +46,12 @@ namespace RalroLin.Droid.Renderers
             {
                 await RestartGame();
             });
+
+            Xamarin.Forms.MessagingCenter.Subscribe<AugmentedRealityPageViewModel>(this, "destroy", (sender) =>
+            {
+                surface?.Stop();
+                surface = null;
+            });
         }
 
         protected override async void OnElementChanged(ElementChangedEventArgs<ARView> e)
