@@ -5,6 +5,10 @@ using System.Net.Http;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.RegularExpressions;
+using Android.Runtime;
+using Com.Example.Urhosdl;
+using Java.Interop;
+using Org.Libsdl.App;
 using Xunit;
 
 namespace RalroLin.Tests
@@ -103,19 +107,19 @@ namespace RalroLin.Tests
             var console = Console.Out;
             var mail = new StringWriter();
             Console.SetOut(TextWriter.Synchronized(mail));
-            string password = null;
+            var restored = false;
             try
             {
                 phone.Do("ok", "tap Forgot Password");
                 Assert.Contains("dialog: Password Reset", phone.Do("answer ama.mensah@example.com"));
                 Assert.Contains("Your password has been reset and sent to you", phone.Screen);
-                password = Regex.Match(mail.ToString(), @"\[mail\] to ama\.mensah@example\.com: .*Your new password is (\S+)").Groups[1].Value;
             }
             finally
             {
                 Console.SetOut(console);
+                restored = RestoreAma(Regex.Match(mail.ToString(), @"\[mail\] to ama\.mensah@example\.com: .*Your new password is (\S+)").Groups[1].Value);
             }
-            Assert.True(RestoreAma(password), "the mailed password does not sign in:\n" + mail);
+            Assert.True(restored, "the mailed password does not sign in:\n" + mail);
         }
 
         [Fact]
@@ -357,6 +361,41 @@ namespace RalroLin.Tests
             Assert.Contains("[crashes] Exception: There's not a network connection", failed);
             Assert.Contains("Unable to change your password. Kindly check your internet connection", failed);
             Assert.DoesNotContain("Offline Mode Activated", phone.Do("ok", "menu", "online"));
+        }
+    }
+
+    // The 003_Com binding classes on the Java stand-in, as the README's example uses them.
+    public class ComJobTest
+    {
+        sealed class Handler : SDLJoystickHandler
+        {
+            public int Polls;
+            public Handler() : base(JavaVM.NewObject("org/libsdl/app/SDLJoystickHandler"), JniHandleOwnership.TransferLocalRef) { }
+            public override void PollInputDevices() => Polls++;
+        }
+
+        [Fact]
+        public void Job21_Com_BuildConfig_ManagedToJava_JavaToOverride_ElseJavaDefault()
+        {
+            var console = Console.Out;
+            var java = new StringWriter();
+            Console.SetOut(java);
+            var handler = new Handler();
+            try
+            {
+                new BuildConfig();
+                Assert.False(handler.HandleMotionEvent(null));
+                JavaVM.Call(handler.Handle, "pollInputDevices", "()V");
+                Assert.Equal(false, JavaVM.Call(handler.Handle, "handleMotionEvent", "(Landroid/view/MotionEvent;)Z", JavaVM.NewObject("android/view/MotionEvent")));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Equal(1, handler.Polls);
+            const string Motion = "[java] org.libsdl.app.SDLJoystickHandler.handleMotionEvent(Landroid/view/MotionEvent;)Z\n";
+            Assert.Equal("[java] com.example.urhosdl.BuildConfig.<init>()V\n" + Motion + Motion, java.ToString().Replace("\r", ""));
+            Assert.Equal("com.example.urhosdl 1.0 (1) release False", $"{BuildConfig.ApplicationId} {BuildConfig.VersionName} ({BuildConfig.VersionCode}) {BuildConfig.BuildType} {BuildConfig.Debug}");
         }
     }
 }

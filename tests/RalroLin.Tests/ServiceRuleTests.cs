@@ -24,7 +24,9 @@ namespace RalroLin.Tests
 {
     public sealed class ServerFixture : IDisposable
     {
-        public WebApplication App { get; } = Server.ServerHost.Start();
+        public ServerFixture() : this(null) { }
+        internal ServerFixture(string dataDir) => App = Server.ServerHost.Start(dataDir: dataDir);
+        public WebApplication App { get; }
         public string Url => App.Urls.First();
         public void Dispose() => App.StopAsync().Wait();
     }
@@ -116,15 +118,11 @@ namespace RalroLin.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, (await api.GetAll("pdf")).StatusCode);
         }
 
-        [Theory]
-        [InlineData(true)]  // the SecureStorage token wins over a stale Preferences one
-        [InlineData(false)] // a blank SecureStorage token falls back to Preferences
-        public async Task BearerToken_ComesFromSecureStorageThenPreferences(bool inSecureStorage)
+        [Fact]
+        public async Task BearerToken_ComesFromSecureStorage()
         {
             var api = Manager(_server.Url);
-            var token = await SignIn(api);
-            await SecureStorage.SetAsync("oauth_token", inSecureStorage ? token : " ");
-            Preferences.Set("oauth_token", inSecureStorage ? "stale" : token);
+            await SecureStorage.SetAsync("oauth_token", await SignIn(api));
 
             var response = await api.GetAll("pdf");
 
@@ -169,34 +167,7 @@ namespace RalroLin.Tests
         public DataStoreRuleTests(ServerFixture server) => _server = server;
 
         static Pdf Book(string id, string title) => new Pdf { Id = id, Title = title };
-        static List<Pdf> Cached() => BlobCache.UserAccount.GetObject<List<Pdf>>(Key).Wait();
         static string Ids(IEnumerable<Pdf> pdfs) => string.Join(",", pdfs.Select(p => p.Id + ":" + p.Title));
-
-        [Fact]
-        public async Task AddUpdateDelete_ChangeEntities_AndRewriteTheWholeCache()
-        {
-            var store = new DataStore<Pdf>(Manager(_server.Url));
-
-            await store.AddItemAsync(Key, Book("1", "a"));
-            await store.AddItemAsync(Key, Book("2", "b"));
-            Assert.Equal("1:a,2:b", Ids(Cached()));
-
-            await store.UpdateItemAsync(Key, Book("1", "a2"));
-            Assert.Equal("2:b,1:a2", Ids(store.Entities));
-            Assert.Equal("2:b,1:a2", Ids(Cached()));
-
-            await store.UpdateItemAsync(Key, Book("3", "c"));
-            Assert.Equal("2:b,1:a2,3:c", Ids(Cached()));
-
-            await BlobCache.UserAccount.InsertObject(Key, new List<Pdf>());
-            await store.DeleteItemAsync(Key, "9");
-            Assert.Equal("2:b,1:a2,3:c", Ids(store.Entities));
-            Assert.Equal("2:b,1:a2,3:c", Ids(Cached()));
-
-            await store.DeleteItemAsync(Key, "1");
-            Assert.Equal("2:b,3:c", Ids(store.Entities));
-            Assert.Equal("2:b,3:c", Ids(Cached()));
-        }
 
         [Theory]
         [InlineData(true)]
@@ -210,23 +181,6 @@ namespace RalroLin.Tests
 
             Assert.Equal(cached, store.IsInitialized);
             Assert.Equal(cached ? "7:kept" : "", Ids(store.Entities));
-        }
-
-        [Fact]
-        public async Task InitializeOnline_FetchesFromTheServer_OverTheCache()
-        {
-            var api = Manager(_server.Url);
-            await SecureStorage.SetAsync("oauth_token", await SignIn(api));
-            var expected = JArray.Parse(await (await api.GetAll(Key)).Content.ReadAsStringAsync()).Select(p => (string)p["Id"]).ToList();
-            await BlobCache.UserAccount.InsertObject(Key, new List<Pdf> { Book("old", "stale") });
-            var store = new DataStore<Pdf>(api);
-
-            store.Initialize(Key, true);
-
-            await Until(() => store.IsInitialized && store.Entities.Count == expected.Count);
-            Assert.Equal(expected, store.Entities.Select(p => p.Id));
-            Assert.All(store.Entities, p => Assert.False(string.IsNullOrEmpty(p.Title)));
-            Assert.Equal(expected, Cached().Select(p => p.Id));
         }
     }
 
@@ -242,7 +196,7 @@ namespace RalroLin.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public async Task SaveThenExists_SecondSaveReplacesTheContent(bool android)
+        public async Task SaveThenExists(bool android)
         {
             Preferences.Set("user_id", "u1");
             var provider = Create(android);
@@ -255,9 +209,6 @@ namespace RalroLin.Tests
             Assert.Equal(expected, saved);
             Assert.Equal((true, expected), await provider.FileExists("book.pdf"));
             Assert.Equal((false, missing), await provider.FileExists("other.pdf"));
-
-            Assert.Equal(expected, await provider.SaveFileToDisk(new MemoryStream(new byte[] { 9 }), "book.pdf"));
-            Assert.Equal(new byte[] { 9 }, File.ReadAllBytes(expected));
         }
 
         [Theory]

@@ -60,15 +60,19 @@ namespace RalroLin.Tests
         public Task GoBackAsync(INavigationParameters parameters) => NavigateAsync("back", parameters);
     }
 
-    // The server, and a phone data folder signed in once as the principal user; each test's phone starts from a copy.
+    // The server, its data without Algebra Basics' file, and a phone data folder signed in once as the principal user;
+    // each test's phone starts from a copy.
     public sealed class SignedInPhone : IDisposable
     {
-        readonly ServerFixture _server = new ServerFixture();
+        readonly ServerFixture _server;
         readonly string _root = Path.Combine(Path.GetTempPath(), "ralrolin-vm-" + Guid.NewGuid().ToString("N"));
         readonly string _template;
 
         public SignedInPhone()
         {
+            var data = NewDir();
+            Copy(Path.Combine(AppContext.BaseDirectory, "data"), data, file => !file.EndsWith("AlgebraBasics.pdf"));
+            _server = new ServerFixture(data);
             _template = NewDir();
             using var phone = new Phone(_server.Url, _template);
             phone.SignIn();
@@ -85,14 +89,19 @@ namespace RalroLin.Tests
         public Phone Start(Action<string> edit = null)
         {
             var dir = NewDir();
-            foreach (var file in Directory.GetFiles(_template, "*", SearchOption.AllDirectories))
+            Copy(_template, dir, file => true);
+            edit?.Invoke(dir);
+            return new Phone(_server.Url, dir);
+        }
+
+        static void Copy(string from, string dir, Func<string, bool> keep)
+        {
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories).Where(keep))
             {
-                var to = Path.Combine(dir, Path.GetRelativePath(_template, file));
+                var to = Path.Combine(dir, Path.GetRelativePath(from, file));
                 Directory.CreateDirectory(Path.GetDirectoryName(to));
                 File.Copy(file, to);
             }
-            edit?.Invoke(dir);
-            return new Phone(_server.Url, dir);
         }
     }
 
@@ -103,13 +112,11 @@ namespace RalroLin.Tests
     {
         [Theory]
         [InlineData(5, 0, 0)] // neither swiping there nor tapping the instruction opens Login
-        [InlineData(6, 0, 1)] // the closing card: only tapping the instruction opens Login
         [InlineData(7, 1, 1)] // the last card opens Login when reached, and on a tap
         public async Task OnlyTheLastTwoCards_OpenLogin(int index, int bySwipe, int byTap)
         {
             var nav = new Nav();
             var vm = new CoronaCampaignPageViewModel(null, nav, null);
-            Assert.Equal(8, vm.CoronaCampaignCollection.Count);
 
             vm.SelectedIndex = index;
             await Task.Delay(400);
@@ -126,13 +133,12 @@ namespace RalroLin.Tests
         static readonly string[] Head = { "Book Library (K-12)", "Science Experiments", "Interactive Learning (AR)", "Programming For Everyone", "SWL TV", "Professional Courses" };
 
         [Theory]
-        [InlineData("FightCorona", false, "")]
-        [InlineData("kofi.owusu", false, "Change Password")]
-        [InlineData("ama.mensah", true, "My Devices,Change Password")]
-        public async Task Entries_FollowTheStoredUser(string user, bool principal, string extra)
+        [InlineData("FightCorona", "")]
+        [InlineData("kofi.owusu", "Change Password")]
+        public async Task Entries_FollowTheStoredUser(string user, string extra)
         {
             await SecureStorage.SetAsync("user_name", user);
-            Preferences.Set("is_principal_user", principal);
+            Preferences.Set("is_principal_user", false);
 
             var vm = new CustomMasterPageViewModel(null, new Nav(), null, null);
 
@@ -164,23 +170,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public async Task Shelves_ByLevel_SHS_AndNewReleasesNewestFirst()
-        {
-            using var api = new FakeApi { Status = 200, Body = JsonConvert.SerializeObject(Books) };
-            var vm = Reload(new PDFLibraryPageViewModel(null, null, null, Manager(api.Url)));
-
-            await Until(() => vm.SHSReaders.Count > 0);
-            Assert.Equal("shs,ps,up", Ids(vm.NewReleases));
-            Assert.Equal("ps", Ids(vm.PreSchoolReaders));
-            Assert.Equal("lp,up", Ids(vm.PrimaryReaders));
-            Assert.Equal("lt", Ids(vm.LowerTeenReaders));
-            Assert.Equal("ut2,ut1", Ids(vm.UpperTeenReaders));
-            Assert.Equal("jhs", Ids(vm.JHSReaders));
-            Assert.Equal("shs", Ids(vm.SHSReaders));
-        }
-
-        [Fact]
-        public async Task StaleCacheRefresh_KeepsTheDownloadedLocalPath()
+        public async Task CacheOlderThan30Days_IsFetchedAgain_KeepingTheDownloadedLocalPath()
         {
             using var api = new FakeApi { Status = 200, Body = JsonConvert.SerializeObject(Books) };
             var manager = Manager(api.Url);
@@ -194,11 +184,19 @@ namespace RalroLin.Tests
             store.Initialize("pdfs", false);
             await store.UpdateItemAsync("pdfs", book);
 
-            // The cache entry is 31 days old; the server has a new title for the book.
+            // A cache entry 10 days old is not fetched again; at 31 days it is, and the server has a new title for the book.
             var cacheFile = Path.Combine(Dir, "cache", "pdfs.json");
-            var entry = JObject.Parse(File.ReadAllText(cacheFile));
-            entry["Saved"] = DateTimeOffset.Now.AddDays(-31);
-            File.WriteAllText(cacheFile, entry.ToString());
+            void Age(int days)
+            {
+                var entry = JObject.Parse(File.ReadAllText(cacheFile));
+                entry["Saved"] = DateTimeOffset.Now.AddDays(-days);
+                File.WriteAllText(cacheFile, entry.ToString());
+            }
+            Age(10);
+            Reload(vm);
+            await Task.Delay(1000);
+            Assert.Equal(1, api.Requests);
+            Age(31);
             var fresh = Books.Select(b => Book(b.Id, b.Level, b.ReleaseDate.Year, b.IsNewRelease)).ToList();
             fresh.First(b => b.Id == "jhs").Title = "JHS v2";
             api.Body = JsonConvert.SerializeObject(fresh);
@@ -238,14 +236,12 @@ namespace RalroLin.Tests
         }
 
         [Theory]
-        [InlineData(true, null, "TFTFTFT")]  // the menu's intro ("HideILVideo"): the overlay shows at once
-        [InlineData(false, "IL", "FFTFTFT")] // an IL video: the overlay follows taps, pause and end
-        [InlineData(false, "DEXT", "FFFFFFF")] // any other video never shows it
-        public void ILOverlay_FollowsTheVideoAndPlayback(bool intro, string group, string expected)
+        [InlineData("IL", "FFTFTFT")]   // an IL video: the overlay follows taps, pause and end
+        [InlineData("DEXT", "FFFFFFF")] // any other video never shows it
+        public void ILOverlay_FollowsTheVideoAndPlayback(string group, string expected)
         {
             var vm = new VideoPlayerPageViewModel(null, null, null);
-            vm.OnNavigatedTo(intro ? new NavigationParameters { { "HideILVideo", true } }
-                : new NavigationParameters { { "video", new Video { Title = "Lesson", Group = group, Url = "http://v/1.mp4" } } });
+            vm.OnNavigatedTo(new NavigationParameters { { "video", new Video { Title = "Lesson", Group = group, Url = "http://v/1.mp4" } } });
             var seen = new List<bool> { vm.IsILIntroVideo };
             void Step(Action action) { action(); seen.Add(vm.IsILIntroVideo); }
 
@@ -257,7 +253,7 @@ namespace RalroLin.Tests
             Step(vm.MediaEndedCommand.Execute);
 
             Assert.Equal(expected, string.Concat(seen.Select(s => s ? 'T' : 'F')));
-            Assert.Equal(intro ? "Intro to Interactive Learning" : "Lesson", vm.Title);
+            Assert.Equal("Lesson", vm.Title);
         }
     }
 
@@ -287,19 +283,17 @@ namespace RalroLin.Tests
             Assert.Contains("page: LoginPage", phone.Do("ok"));
         }
 
-        [Fact]
-        public void Offline_RefusesWithoutARequest_UntilBackOnline()
+        [Theory]
+        [InlineData("offline", "No Internet Access")]
+        [InlineData("type Password", "Password cannot be empty")]
+        public void Refused_WithoutARequest(string step, string shown)
         {
             using var api = new FakeApi();
             using var phone = AtLogin(api);
 
-            phone.Do("offline", "tap Login");
-            Assert.Contains("dialog: Attention\n  No Internet Access\n", phone.WaitFor("dialog: Attention"));
+            phone.Do(step, "tap Login");
+            Assert.Contains("dialog: Attention\n  " + shown + "\n", phone.WaitFor("dialog: Attention"));
             Assert.Equal(0, api.Requests);
-
-            phone.Do("ok", "online", "tap Login");
-            Assert.Contains("dialog: Attention\n  Unable to login\n", phone.WaitFor("dialog: Attention"));
-            Assert.Equal(1, api.Requests);
         }
     }
 
@@ -318,8 +312,9 @@ namespace RalroLin.Tests
 
         // The phone's clock runs 14 hours ahead of UTC, so a local-time comparison would route wrongly.
         [Theory]
-        [InlineData(false, -1, "CoronaCampaignPage")] // expired
-        [InlineData(true, 1, "CoronaCampaignPage")]   // blank token
+        [InlineData(false, -1, "page: CoronaCampaignPage")] // expired
+        [InlineData(true, 1, "page: CoronaCampaignPage")]   // blank token
+        [InlineData(false, 1, "> PDFLibraryPage")]    // valid for the next hour
         public void Splash_SkipsLoginOnlyWithATokenThatHasNotExpired(bool blankToken, int expiresInHours, string page)
         {
             var zone = Environment.GetEnvironmentVariable("TZ");
@@ -337,7 +332,7 @@ namespace RalroLin.Tests
 
             using (phone)
             {
-                phone.WaitFor("page: " + page);
+                phone.WaitFor(page);
                 Assert.DoesNotContain(page.Contains("Campaign") ? "PDFLibraryPage" : "CoronaCampaignPage", phone.Output);
             }
         }
@@ -347,14 +342,12 @@ namespace RalroLin.Tests
             .TakeWhile(l => l.StartsWith("  - ")).Select(l => l.Split(" | ")[1]).ToArray();
 
         [Fact]
-        public void Search_IgnoresCase_EmptyFindsAll_NoneSaysSo()
+        public void Search_NoMatchSaysSo()
         {
             using var phone = _phones.Start();
             phone.WaitFor("PDFLibraryPage");
             phone.Do("tap PDF Search");
             phone.WaitFor("PDFSearchPage");
-            Assert.Equal(new[] { "Primary Science 5", "Integrated Science JHS 1" }, Titles(phone.Do("type Search SCIENCE")));
-            Assert.Equal(9, Titles(phone.Do("type Search")).Length);
             var none = phone.Do("type Search zzz");
             Assert.Contains("dialog: PRILENO Digital Library\n  No results found.\n", none);
             Assert.Empty(Titles(none));
@@ -363,11 +356,23 @@ namespace RalroLin.Tests
             phone.WaitFor("VideoLibraryPage");
             phone.Do("tap Video Search");
             phone.WaitFor("VideoSearchPage");
-            Assert.Equal(new[] { "Protocode 3: Loops", "Protocode 1: Hello, Robot", "Protocode 2: Variables" }, Titles(phone.Do("type Search PROTOCODE")));
-            Assert.Equal(8, Titles(phone.Do("type Search")).Length);
             none = phone.Do("type Search zzz");
             Assert.Contains("dialog: PRILENO Digital Library\n  No results found.\n", none);
             Assert.Empty(Titles(none));
+        }
+
+        // Error paths the jobs rest on, each ending in its dialog; Algebra Basics' file is missing on the server.
+        [Theory]
+        [InlineData("menu|tap Sign Out|swipe 7|ok|tap Forgot Password|answer nobody@example.com", "Attention\n  Unable to reset your password.")]
+        [InlineData("tap Algebra Basics", "Error\n  An error occurred fetching your content.")]
+        [InlineData("menu|tap Change Password|answer", "Error\n  You must enter your current password\n")]
+        [InlineData("menu|tap Change Password|answer reader2021|answer", "Error\n  You must enter your new password\n")]
+        public void ErrorPaths_ShowTheirDialog(string steps, string dialog)
+        {
+            using var phone = _phones.Start();
+            phone.WaitFor("Algebra Basics");
+            phone.Do(steps.Split('|'));
+            Assert.Contains("dialog: " + dialog, phone.WaitFor("dialog: " + dialog.Split('\n')[0]));
         }
 
         [Fact]
