@@ -1,6 +1,7 @@
 // Stand-in for UrhoSharp's Application, ApplicationOptions and Input (touch state and events).
 // A running application has its own thread: Start, then about ten updates a second, each after at
-// most one piece of queued work (a touch, a finger's move, Stop), so every handler runs there.
+// most one piece of queued work (a touch, a finger's move, Stop), so Start, Stop, OnUpdate and the
+// touch handlers all run there.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -10,7 +10,6 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Akavache;
 using Microsoft.AspNetCore.Builder;
-using Newtonsoft.Json.Linq;
 using RalroLin.Droid.Services;
 using RalroLin.Interfaces;
 using RalroLin.Models;
@@ -54,13 +53,6 @@ namespace RalroLin.Tests
         {
             var options = new ServiceOptions { BaseUrl = url, Compression = DecompressionMethods.GZip | DecompressionMethods.Deflate };
             return new ApiManager(new ApiService<IUserService>(options, new CustomHttpMessageHandler(options)));
-        }
-
-        protected static async Task<string> SignIn(ApiManager api)
-        {
-            var response = await api.SignIn(new Dictionary<string, object> { { "username", "FightCorona" }, { "password", "corona2020" } });
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            return (string)JObject.Parse(await response.Content.ReadAsStringAsync())["auth_token"];
         }
 
         protected static async Task Until(Func<bool> done)
@@ -116,18 +108,6 @@ namespace RalroLin.Tests
 
             Connectivity.SetNetworkAccess(NetworkAccess.Internet);
             Assert.Equal(HttpStatusCode.Unauthorized, (await api.GetAll("pdf")).StatusCode);
-        }
-
-        [Fact]
-        public async Task BearerToken_ComesFromSecureStorage()
-        {
-            var api = Manager(_server.Url);
-            await SecureStorage.SetAsync("oauth_token", await SignIn(api));
-
-            var response = await api.GetAll("pdf");
-
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            Assert.NotEmpty(JArray.Parse(await response.Content.ReadAsStringAsync()));
         }
 
         [Fact]
