@@ -47,8 +47,8 @@ namespace RalroLin.Droid
         protected override void Start()
         {
             // TaskScheduler.FromCurrentSynchronizationContext below throws when no context is set,
-            // so one is installed first.
-            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            // so one that posts to the engine's main thread is installed first.
+            SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
 
             var scene = new Scene(Context);
             scene.CreateComponent<Octree>();
@@ -92,7 +92,7 @@ namespace RalroLin.Droid
             // 0.1.
             _houseNode.SetScale(0);
 
-            var personNode = scene.CreateChild();
+            var personNode = _personNode = scene.CreateChild();
 
             personNode.Position = new Vector3(0, -0.5f, 0.5f);
 
@@ -161,7 +161,8 @@ namespace RalroLin.Droid
                 );
 
             }, TaskScheduler.FromCurrentSynchronizationContext())
-            .ContinueWith(async (Task<Task> t) =>
+            .Unwrap()
+            .ContinueWith(async (Task t) =>
             {
                 await TextToSpeech.SpeakAsync(
                     "A few pointers though. You can zoom in or out by pinching the screen. You can restart this experience by clicking on the restart button at the top right corner.", _cts.Token);
@@ -205,7 +206,7 @@ namespace RalroLin.Droid
             // Lifting a finger after a pinch must not move the model.
             if (_scaling) return;
 
-            var results = _currentFrame.HitTest(e.X, e.Y);
+            var results = _currentFrame?.HitTest(e.X, e.Y);
             if (results != null && results.Count > 0)
             {
                 // Only the first hit is used; its Z is negated to map ARCore's right-handed pose
@@ -240,7 +241,7 @@ namespace RalroLin.Droid
                     _houseNode.SetScale(_houseNode.Scale.X + ((curDist - prevDist) / 10000f));
 
                 if (_personNode != null)
-                    _personNode.SetScale(_houseNode.Scale.X + ((curDist - prevDist) / 10000f));
+                    _personNode.SetScale(_personNode.Scale.X + ((curDist - prevDist) / 10000f));
             }
 
         }
@@ -285,6 +286,12 @@ namespace RalroLin.Droid
                 return;
 
             _cts.Cancel();
+        }
+
+        // Runs posted continuations on the engine's main thread, where scene nodes are changed.
+        private class MainThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => InvokeOnMain(() => d(state));
         }
     }
 }

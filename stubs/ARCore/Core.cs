@@ -12,6 +12,7 @@ namespace Com.Google.AR.Core
         public void Configure(Config config) => Console.WriteLine($"[arcore] configure {config}");
         public void Resume() => Console.WriteLine("[arcore] resume");
         public void Pause() => Console.WriteLine("[arcore] pause");
+        public void Close() => Console.WriteLine("[arcore] close");
         public void SetDisplayGeometry(int rotation, int widthPx, int heightPx) => (width, height) = (widthPx, heightPx);
         public Frame Update() => new Frame(width, height);
         int width, height;

@@ -1,7 +1,7 @@
 // Stand-in for UrhoSharp's Application, ApplicationOptions and Input (touch state and events).
 // A running application has its own thread: Start, then about ten updates a second, each after at
-// most one piece of queued work (a touch, a finger's move, Stop), so Start, Stop, OnUpdate and the
-// touch handlers all run there.
+// most one piece of queued work (a touch, a finger's move, Stop, an InvokeOnMain), so Start, Stop,
+// OnUpdate, the touch handlers and what is invoked on main all run there.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -51,6 +51,9 @@ namespace Urho
             });
             if (Current == this) Current = null;
         }
+
+        // Queues the action for the running application's thread.
+        public static void InvokeOnMain(Action action) => Current?.work.Add(action);
 
         // Runs the action on the application's thread and waits for it.
         internal void Invoke(Action action)

@@ -10,6 +10,7 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Akavache;
 using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
 using RalroLin.Droid.Services;
 using RalroLin.Interfaces;
 using RalroLin.Models;
@@ -37,6 +38,8 @@ namespace RalroLin.Tests
 
         protected DeviceTest()
         {
+            // Xamarin.Forms on the phone's platform: view models post to its main thread.
+            Xamarin.Forms.Platform.Android.Forms.Init(new Android.Content.Context(), null);
             Directory.CreateDirectory(Dir);
             Environment.SetEnvironmentVariable("DEVICE_DATA_DIR", Dir);
             Connectivity.SetNetworkAccess(NetworkAccess.Internet);
@@ -126,6 +129,34 @@ namespace RalroLin.Tests
             Assert.InRange(watch.Elapsed, TimeSpan.FromSeconds(1.9), TimeSpan.FromSeconds(8));
         }
 
+        sealed class Retrying : ApiManager
+        {
+            public Retrying() : base(null) { }
+            public Task<HttpResponseMessage> Send(Func<Task<HttpResponseMessage>> request) => RemoteRequestAsync(request);
+        }
+
+        [Fact]
+        public async Task NetworkFailure_SendsTheRequestOnceMore()
+        {
+            var attempts = 0;
+            var response = await new Retrying().Send(() => ++attempts == 1
+                ? Task.FromException<HttpResponseMessage>(new WebException("connection reset"))
+                : Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK)));
+
+            Assert.Equal((HttpStatusCode.OK, 2), (response.StatusCode, attempts));
+        }
+
+        [Fact]
+        public async Task ChangePassword_TakesThePreferencesToken_WhenSecureStorageHasNone()
+        {
+            var api = Manager(_server.Url);
+            var signIn = await api.SignIn(new Dictionary<string, object> { { "username", "ama.mensah" }, { "password", "reader2021" } });
+            Preferences.Set("oauth_token", JObject.Parse(await signIn.Content.ReadAsStringAsync())["auth_token"].ToString());
+
+            var change = await api.ChangePassword(new Dictionary<string, object> { { "oldpassword", "reader2021" }, { "newpassword", "reader2021" }, { "confirmpassword", "reader2021" } });
+            Assert.Equal(HttpStatusCode.OK, change.StatusCode);
+        }
+
         [Fact]
         public async Task TransportFailure_ReachesTheCaller()
         {
@@ -150,17 +181,21 @@ namespace RalroLin.Tests
         static string Ids(IEnumerable<Pdf> pdfs) => string.Join(",", pdfs.Select(p => p.Id + ":" + p.Title));
 
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public async Task InitializeOffline_ReadsTheCacheOnly(bool cached)
+        [InlineData(true, false)]
+        [InlineData(false, false)]
+        [InlineData(true, true)] // the online check fails offline: the cached entities stay, in memory and in the cache
+        public async Task InitializeOffline_KeepsTheCache(bool cached, bool checkOnline)
         {
             if (cached) await BlobCache.UserAccount.InsertObject(Key, new List<Pdf> { Book("7", "kept") });
+            Connectivity.SetNetworkAccess(NetworkAccess.None);
             var store = new DataStore<Pdf>(Manager(_server.Url));
 
-            store.Initialize(Key, false);
+            store.Initialize(Key, checkOnline);
+            await Task.Delay(200);
 
             Assert.Equal(cached, store.IsInitialized);
             Assert.Equal(cached ? "7:kept" : "", Ids(store.Entities));
+            if (cached) Assert.Equal("7:kept", Ids(await BlobCache.UserAccount.GetObject<List<Pdf>>(Key)));
         }
     }
 

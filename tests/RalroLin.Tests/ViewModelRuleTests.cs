@@ -86,12 +86,12 @@ namespace RalroLin.Tests
 
         string NewDir() => Path.Combine(_root, Guid.NewGuid().ToString("N"));
 
-        public Phone Start(Action<string> edit = null)
+        public Phone Start(Action<string> edit = null, string url = null)
         {
             var dir = NewDir();
             Copy(_template, dir, file => true);
             edit?.Invoke(dir);
-            return new Phone(_server.Url, dir);
+            return new Phone(url ?? _server.Url, dir);
         }
 
         static void Copy(string from, string dir, Func<string, bool> keep)
@@ -335,6 +335,25 @@ namespace RalroLin.Tests
                 phone.WaitFor(page);
                 Assert.DoesNotContain(page.Contains("Campaign") ? "PDFLibraryPage" : "CoronaCampaignPage", phone.Output);
             }
+        }
+
+        [Fact]
+        public void Splash_UnreadableSecureStorage_AsksToSignIn()
+        {
+            using var phone = _phones.Start(dir => File.WriteAllText(Path.Combine(dir, "securestorage.json"), "{ unreadable"));
+            phone.WaitFor("page: CoronaCampaignPage");
+        }
+
+        // Online, but the server can't be reached: each shelf's fetch ends in an error dialog.
+        [Fact]
+        public void UnreachableServer_EachShelfShowsTheError()
+        {
+            using var phone = _phones.Start(url: "http://127.0.0.1:1");
+            phone.WaitFor("dialog: Error");
+            phone.Do("ok", "menu", "tap Science Experiments");
+            phone.WaitFor("dialog: Error");
+            phone.Do("ok", "menu", "tap Programming For Everyone");
+            phone.WaitFor("dialog: Error");
         }
 
         // The titles in the shown result list, in order.

@@ -34,7 +34,7 @@ namespace RalroLin.AnimatedHighlight
             }
 
             _highlighted = element;
-            // From is a copy: the animation writes every frame into it.
+            // From is a copy of the dash last drawn, which the running animation may still change.
             var from = _strokeDash != null ? new StrokeDash(_strokeDash) : new StrokeDash(new[] { 0f, _pathLength }, to.Phase);
             // The frame callback runs before the tick's values are written, so drawing is posted.
             new StrokeDashAnimation(from, to, _settings.AnimationDuration) { Easing = _settings.AnimationEasing }.Start(dash =>

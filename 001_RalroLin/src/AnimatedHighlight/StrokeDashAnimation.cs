@@ -24,9 +24,9 @@ namespace RalroLin.AnimatedHighlight
         //animate via custom animation, Xamarin Animation cannot animate arrays
         public void Start(Action<StrokeDash> onValueCallback)
         {
-            // The three child animations write into this field and the outer callback reads it, so
-            // each frame reports phase and intervals from the same tick.
-            _currStrokeDash = From;
+            // The three child animations write into this copy of From and the outer callback reads
+            // it, so each frame reports phase and intervals from the same tick.
+            _currStrokeDash = new StrokeDash(From);
 
             var whole = new Xamarin.Forms.Animation(_ => onValueCallback(_currStrokeDash));
 

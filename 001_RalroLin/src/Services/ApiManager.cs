@@ -65,11 +65,11 @@ namespace RalroLin.Services
             {
                 accessToken = Preferences.Get("oauth_token", string.Empty);
             }
-            var response = RemoteRequestAsync(_apiService.GetApi(priority).GetVideos("bearer " + accessToken, cancellationToken: cts.Token));
+            var response = RemoteRequestAsync(() => _apiService.GetApi(priority).GetVideos("bearer " + accessToken, cancellationToken: cts.Token));
             // The source is registered under the Id of the returned task so that losing the
-            // network can cancel the request.
+            // network can cancel the request; it is removed once the request ends.
             _runningTasks.Add(response.Id, cts);
-            return await response;
+            try { return await response; } finally { _ = _runningTasks.Remove(response.Id); }
         }
 
         public async Task<HttpResponseMessage> GetPdfs(Priority priority = Priority.UserInitiated)
@@ -80,9 +80,9 @@ namespace RalroLin.Services
             {
                 accessToken = Preferences.Get("oauth_token", string.Empty);
             }
-            var response = RemoteRequestAsync(_apiService.GetApi(priority).GetPdfs("bearer " + accessToken, cancellationToken: cts.Token));
+            var response = RemoteRequestAsync(() => _apiService.GetApi(priority).GetPdfs("bearer " + accessToken, cancellationToken: cts.Token));
             _runningTasks.Add(response.Id, cts);
-            return await response;
+            try { return await response; } finally { _ = _runningTasks.Remove(response.Id); }
         }
 
         /// <summary>
@@ -91,9 +91,9 @@ namespace RalroLin.Services
         public async Task<HttpResponseMessage> SignIn(Dictionary<string, object> data, Priority priority = Priority.UserInitiated)
         {
             var cts = new CancellationTokenSource();
-            var response = RemoteRequestAsync(_apiService.GetApi(priority).SignIn(data, cts.Token));
+            var response = RemoteRequestAsync(() => _apiService.GetApi(priority).SignIn(data, cts.Token));
             _runningTasks.Add(response.Id, cts);
-            return await response;
+            try { return await response; } finally { _ = _runningTasks.Remove(response.Id); }
         }
 
         public async Task<HttpResponseMessage> GetAll(string key, Priority priority = Priority.UserInitiated)
@@ -104,33 +104,37 @@ namespace RalroLin.Services
             {
                 accessToken = Preferences.Get("oauth_token", string.Empty);
             }
-            var response = RemoteRequestAsync(_apiService.GetApi(priority).GetAll(key, "bearer " + accessToken, cancellationToken: cts.Token));
+            var response = RemoteRequestAsync(() => _apiService.GetApi(priority).GetAll(key, "bearer " + accessToken, cancellationToken: cts.Token));
             _runningTasks.Add(response.Id, cts);
-            return await response;
+            try { return await response; } finally { _ = _runningTasks.Remove(response.Id); }
         }
 
         public async Task<HttpResponseMessage> ChangePassword(Dictionary<string, object> data, Priority priority = Priority.UserInitiated)
         {
             var cts = new CancellationTokenSource();
             var accessToken = await SecureStorage.GetAsync("oauth_token");
-            var response = RemoteRequestAsync(_apiService.GetApi(priority).ChangePassword(data, "bearer " + accessToken, cancellationToken: cts.Token));
+            if (string.IsNullOrWhiteSpace(accessToken))
+            {
+                accessToken = Preferences.Get("oauth_token", string.Empty);
+            }
+            var response = RemoteRequestAsync(() => _apiService.GetApi(priority).ChangePassword(data, "bearer " + accessToken, cancellationToken: cts.Token));
             _runningTasks.Add(response.Id, cts);
-            return await response;
+            try { return await response; } finally { _ = _runningTasks.Remove(response.Id); }
         }
 
         public async Task<HttpResponseMessage> ResetPassword(string email, Priority priority = Priority.UserInitiated)
         {
             var cts = new CancellationTokenSource();
-            var response = RemoteRequestAsync(_apiService.GetApi(priority).RestPassword(email, cancellationToken: cts.Token));
+            var response = RemoteRequestAsync(() => _apiService.GetApi(priority).RestPassword(email, cancellationToken: cts.Token));
             _runningTasks.Add(response.Id, cts);
-            return await response;
+            try { return await response; } finally { _ = _runningTasks.Remove(response.Id); }
         }
 
         /// <summary>
         /// While offline this returns a synthetic 400 response with a message body instead of
         /// throwing, so callers must check the status code.
         /// </summary>
-        protected async Task<TData> RemoteRequestAsync<TData>(Task<TData> task) where TData : HttpResponseMessage, new()
+        protected async Task<TData> RemoteRequestAsync<TData>(Func<Task<TData>> request) where TData : HttpResponseMessage, new()
         {
             var result = new TData();
             if (!IsConnected)
@@ -139,20 +143,14 @@ namespace RalroLin.Services
                 result.Content = new StringContent("There's not a network connection");
                 return result;
             }
-            // This retries once, after 2^1 = 2 seconds, on WebException, ApiException or
-            // TaskCanceledException. Any other exception propagates to the caller.
+            // This sends the request once more, after 2^1 = 2 seconds, on WebException, ApiException
+            // or TaskCanceledException. Any other exception propagates to the caller.
             result = await Policy
                     .Handle<WebException>()
                     .Or<ApiException>()
                     .Or<TaskCanceledException>()
                     .WaitAndRetryAsync(1, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () =>
-                    {
-                        var response = await task;
-
-                        _ = _runningTasks.Remove(task.Id);
-                        return response;
-                    });
+                    .ExecuteAsync(request);
 
             return result;
         }

@@ -107,8 +107,8 @@ namespace RalroLin.Services
         }
 
         /// <summary>
-        /// A non-success response, including the offline 400, yields an empty collection.
-        /// GetAndFetchLatest then stores it as the latest value.
+        /// A non-success response, including the offline 400, yields a copy of the current
+        /// entities, so GetAndFetchLatest stores back what is already there.
         /// </summary>
         private async Task<ObservableRangeCollection<T>> GetRemoteEntitiesAsync(string key)
         {
@@ -120,7 +120,7 @@ namespace RalroLin.Services
                     // Deserialization runs on the thread pool to keep the caller's thread free.
                     return await Task.Run(() => JsonConvert.DeserializeObject<ObservableRangeCollection<T>>(stringResponse));
                 }
-                return new ObservableRangeCollection<T>();
+                return new ObservableRangeCollection<T>(Entities);
             }
         }
     }

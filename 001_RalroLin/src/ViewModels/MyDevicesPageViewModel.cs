@@ -33,10 +33,12 @@ namespace RalroLin.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
+            _colors.Clear();
             _colors.AddRange(new List<string> { "#B96CBD", "#49A24D", "#FDA838", "#F75355", "#00C6AE", "#455399" });
             BlobCache.UserAccount.GetObject<List<AppUserDeviceInfo>>("Devices")
                 .Subscribe(devices =>
                 {
+                    MyDevices.Clear();
                     for (int i = 0; i < devices.Count; i++)
                     {
                         var device = devices[i];

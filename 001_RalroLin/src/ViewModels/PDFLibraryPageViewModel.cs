@@ -236,7 +236,7 @@ namespace RalroLin.ViewModels
             BlobCache.UserAccount.GetAndFetchLatest("pdfs",
                     () => GetRemotePdfsAsync(),
                     offset => (DateTimeOffset.Now - offset) > TimeSpan.FromDays(30) || force)
-                .Subscribe(pdfs =>
+                .Subscribe(pdfs => Device.BeginInvokeOnMainThread(() =>
                 {
                     // An empty result leaves the current lists as they are.
                     if (pdfs.Any())
@@ -244,7 +244,7 @@ namespace RalroLin.ViewModels
                         Pdfs.ReplaceRange(pdfs);
                         UpdateCollections();
                     }
-                });
+                }), e => Device.BeginInvokeOnMainThread(async () => await _pageDialogService.DisplayAlertAsync("Error", e.Message, "OK")));
         }
         
         private async Task<IEnumerable<Pdf>> GetRemotePdfsAsync()
@@ -281,7 +281,7 @@ namespace RalroLin.ViewModels
                 // A failed response is only logged. The code then falls through and returns the
                 // current list.
                 Microsoft.AppCenter.Analytics.Analytics.TrackEvent(response.ReasonPhrase, new Dictionary<string, string>{
-                    { response.StatusCode.ToString() , response.Content.ToString() }
+                    { response.StatusCode.ToString() , await response.Content.ReadAsStringAsync() }
                 });
             }
 

@@ -206,11 +206,14 @@ namespace RalroLin.ViewModels
         private async void ExecuteLoadProtocodeResourcesCommand()
         {
             // Reads the book list cached under "pdfs" in the user account cache. The manual is
-            // found by its OriginalTitle.
+            // found by its OriginalTitle, and nothing is added when it is missing from the list.
             var data = await BlobCache.UserAccount.GetObject<List<Pdf>>("pdfs");
 
-            // FirstOrDefault can add a null entry when the manual is missing from the list.
-            ProtocodeResources.Add(data.FirstOrDefault(x => x.OriginalTitle == "ProtocodeManual"));
+            var manual = data.FirstOrDefault(x => x.OriginalTitle == "ProtocodeManual");
+            if (manual != null)
+            {
+                ProtocodeResources.Add(manual);
+            }
         }
 
 
@@ -231,12 +234,12 @@ namespace RalroLin.ViewModels
                         var elapsed = DateTimeOffset.Now - offset;
                         return force || (elapsed > TimeSpan.FromDays(30));
                     })
-                .Subscribe(videos =>
+                .Subscribe(videos => Device.BeginInvokeOnMainThread(() =>
                 {
                     Videos.ReplaceRange(videos);
 
                     UpdateCollections();
-                });
+                }), e => Device.BeginInvokeOnMainThread(async () => await _pageDialogService.DisplayAlertAsync("Error", e.Message, "OK")));
 
         }
         private async Task<IEnumerable<Video>> GetRemoteVideosAsync()
@@ -260,7 +263,7 @@ namespace RalroLin.ViewModels
 
                 Analytics.TrackEvent(response.ReasonPhrase, new Dictionary<string, string>
                 {
-                    {response.StatusCode.ToString(), response.Content.ToString() }
+                    {response.StatusCode.ToString(), await response.Content.ReadAsStringAsync() }
                 });
             }
 

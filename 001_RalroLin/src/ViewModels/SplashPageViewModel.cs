@@ -22,8 +22,8 @@ namespace RalroLin.ViewModels
         {
             try
             {
-                // SecureStorage.GetAsync can throw on some devices; the catch below swallows it,
-                // leaving the splash page in place.
+                // SecureStorage.GetAsync can throw on some devices; the catch below then asks for a
+                // sign-in, as when no token is stored.
                 var oauthToken = await SecureStorage.GetAsync("oauth_token");
                
                 // When no expiry is stored, the default is the current time, which never passes
@@ -49,6 +49,7 @@ namespace RalroLin.ViewModels
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
+                NavigateAbsoluteCommand.Execute(Device.RuntimePlatform == "iOS" ? "/LoginPage" : "/CoronaCampaignPage");
             }
         }
 

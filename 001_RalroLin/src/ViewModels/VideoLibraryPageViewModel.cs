@@ -241,11 +241,11 @@ namespace RalroLin.ViewModels
                     // older than 30 days triggers a refetch.
                     TimeSpan elapsed = DateTimeOffset.Now - offset;
                     return force||  elapsed > TimeSpan.FromDays(30);
-                }).Subscribe(videos =>//Fires immediately if newer or fetchs then fires if older
+                }).Subscribe(videos => Device.BeginInvokeOnMainThread(() =>//Fires immediately if newer or fetchs then fires if older
                 {
                     Videos.ReplaceRange(videos);
                     UpdateCollections();
-                });
+                }), exception => Device.BeginInvokeOnMainThread(async () => await _pageDialogService.DisplayAlertAsync("Error", exception.Message, "OK")));
 
         }
 
@@ -273,7 +273,7 @@ namespace RalroLin.ViewModels
                 // is returned, keeping the display unchanged.
                 Analytics.TrackEvent(response.ReasonPhrase, new Dictionary<string, string>
                 {                                
-                    { response.StatusCode.ToString(), response.Content.ToString() }
+                    { response.StatusCode.ToString(), await response.Content.ReadAsStringAsync() }
                 });               
             }
             

@@ -217,7 +217,7 @@ namespace RalroLin.ViewModels
             var timeDiffTimeSpan = TimeSpan.FromMilliseconds((double) (decimal) timeDiff);
             var finalTimeTimeSpan = TimeSpan.FromMilliseconds((double) (decimal) finalTime);
             var directionSign = direction == Direction.Right ? "+" : "-";
-            return $"Seeking ({direction} swipe): {directionSign}{Math.Abs(timeDiffTimeSpan.Minutes)}:{Math.Abs(timeDiffTimeSpan.Seconds)} ({finalTimeTimeSpan.Minutes}:{Math.Abs(finalTimeTimeSpan.Seconds)})";
+            return $"Seeking ({direction} swipe): {directionSign}{Math.Abs(timeDiffTimeSpan.Minutes)}:{Math.Abs(timeDiffTimeSpan.Seconds):D2} ({finalTimeTimeSpan.Minutes}:{Math.Abs(finalTimeTimeSpan.Seconds):D2})";
         }
 
         string FormatVolumeMessage(int volume, Direction direction)

@@ -54,14 +54,12 @@ namespace RalroLin.Views
 
         void ButtonClicked(object sender, EventArgs e)
         {
-            Device.BeginInvokeOnMainThread(async () =>
+            Device.BeginInvokeOnMainThread(() =>
             {
                 //This code will run on the main thread, 
                 //hence allowing any change to UI elements inside it.
-                await Task.Factory.StartNew(() => _highlightForm.HighlightElement((View)sender, _skCanvasView, _formLayout)).ContinueWith((a) =>
-                {
-                    _vm.LoginCommand.Execute();
-                }, TaskContinuationOptions.LongRunning);
+                _highlightForm.HighlightElement((View)sender, _skCanvasView, _formLayout);
+                _vm.LoginCommand.Execute();
             });
             
         }

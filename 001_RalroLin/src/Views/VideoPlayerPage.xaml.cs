@@ -37,10 +37,11 @@ namespace RalroLin.Views
                 AbsoluteLayout.SetLayoutFlags(activityIndicator, AbsoluteLayoutFlags.PositionProportional);
 
                 videoLayout.Children.Add(activityIndicator);
+                polling = true;
 
                 // Checks once a second whether playback is moving. The timer stops once polling
                 // turns false, which happens when the page disappears or, on Android, when the
-                // media ends.
+                // media ends; it starts again when the page appears again.
                 Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                 {
                     Device.BeginInvokeOnMainThread(() =>
@@ -69,6 +70,10 @@ namespace RalroLin.Views
         {
             base.OnDisappearing();
             polling = false;
+            if (activityIndicator != null)
+            {
+                videoLayout.Children.Remove(activityIndicator);
+            }
         }
 
         void MediaElement_MediaEnded(object sender, EventArgs e)

@@ -68,6 +68,8 @@ namespace RalroLin.Droid.Renderers
         async Task Initialize()
         {
             string message = null;
+            // A session from an earlier run of Initialize is closed before the next one opens.
+            mSession?.Close();
             try
             {
                 mSession = new Com.Google.AR.Core.Session(this.Context);
