@@ -355,7 +355,7 @@ namespace RalroLin.Tests
         {
             var phone = SignedIn();
             Assert.Contains("label: Offline Mode Activated", phone.Do("offline"));
-            // The same password again: the phone stand-in's offline does not cut the wire, so a leaked request changes nothing.
+            // The same password again, so the account stays as it is whatever reaches the server.
             phone.Do("menu", "tap Change Password", $"answer {Ama}", $"answer {Ama}");
             var failed = phone.Do("answer CONTINUE");
             Assert.Contains("[crashes] Exception: There's not a network connection", failed);
