@@ -39,8 +39,8 @@ namespace RalroLin
         // Digital component constants.
         public const string EndReadingSession = "EndReadingSession";
         public const string EndVideoSession = "EndVideoSession";
-        public const string HideARDialogprompt = "HideARDialogprompt";
-        public const string ShowILVideo = "HideILVideo";
+        public const string HideARDialogPrompt = "HideARDialogprompt";
+        public const string HideILVideo = "HideILVideo";
 
 
         /// <summary>

@@ -37,11 +37,11 @@ namespace RalroLin.Droid
         [Preserve]
         public Game(ApplicationOptions options) : base(options)
         {
-            // The view model must send exactly "restart_tracking" or "cancel_speech" for these
-            // handlers to run.
-            MessagingCenter.Subscribe<AugmentedRealityPageViewModel>(this, "restart_tracking", (o) => { RestartTracking(); });
+            // The view model sends Constants.RestartTracking and Constants.CancelSpeech to these
+            // handlers.
+            MessagingCenter.Subscribe<AugmentedRealityPageViewModel>(this, Constants.RestartTracking, (o) => { RestartTracking(); });
 
-            MessagingCenter.Subscribe<AugmentedRealityPageViewModel>(this, "cancel_speech", (o) => { CancelSpeech(); });
+            MessagingCenter.Subscribe<AugmentedRealityPageViewModel>(this, Constants.CancelSpeech, (o) => { CancelSpeech(); });
         }
 
         protected override void Start()

@@ -21,7 +21,7 @@ namespace RalroLin.Services
             // Uses the stored user_id, or "vault" when none is stored. It is read only once, so
             // after another user signs in this instance keeps the old folder until a new one is
             // created.
-            _pdfFolderName = Preferences.Get("user_id", "vault");
+            _pdfFolderName = Preferences.Get(Constants.UserId, "vault");
         }
 
         /// <summary>

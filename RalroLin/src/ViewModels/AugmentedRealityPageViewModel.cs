@@ -20,7 +20,7 @@ namespace RalroLin.ViewModels
             {
                 // Tells subscribers to stop speech before leaving, so no narration runs on past
                 // the page.
-                MessagingCenter.Send(this, "cancel_speech");
+                MessagingCenter.Send(this, Constants.CancelSpeech);
                 // Absolute path: it resets the navigation stack instead of pushing on top of the
                 // AR page.
                 NavigateAbsoluteCommand.Execute("/CustomMasterPage/NavigationPage/PDFLibraryPage");
@@ -28,7 +28,7 @@ namespace RalroLin.ViewModels
 
             RestartTrackingCommand = new DelegateCommand(() =>
             {
-                MessagingCenter.Send(this, "restart_tracking");
+                MessagingCenter.Send(this, Constants.RestartTracking);
             });
 
             RestartGameCommand = new DelegateCommand(() =>
@@ -37,8 +37,8 @@ namespace RalroLin.ViewModels
                 // rather than crashing the app.
                 try
                 {
-                    MessagingCenter.Send(this, "cancel_speech");
-                    MessagingCenter.Send(this, "restart_game");
+                    MessagingCenter.Send(this, Constants.CancelSpeech);
+                    MessagingCenter.Send(this, Constants.RestartGame);
                 }
                 catch(Exception ex)
                 {
@@ -48,7 +48,7 @@ namespace RalroLin.ViewModels
 
             GoToScanPageCommand = new DelegateCommand(() =>
             {
-                MessagingCenter.Send(this, "cancel_speech");
+                MessagingCenter.Send(this, Constants.CancelSpeech);
                 NavigateAbsoluteCommand.Execute("/CustomMasterPage/NavigationPage/ScannerPage");
             });
         }
@@ -63,7 +63,7 @@ namespace RalroLin.ViewModels
 
             // Sent on every navigation away, so subscribers release AR resources whenever this
             // page is left.
-            MessagingCenter.Send(this, "destroy");
+            MessagingCenter.Send(this, Constants.Destroy);
         }
     }
 }

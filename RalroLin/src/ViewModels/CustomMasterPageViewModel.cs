@@ -42,7 +42,7 @@ namespace RalroLin.ViewModels
                 await InitMenuItems();
             });
             // Runs in the constructor without being awaited. The menu fills in after construction,
-            // once the secure storage read at line 148 completes.
+            // once the secure storage read in InitMenuItems completes.
             LoadMenuItemsCommand.Execute();
             RequestPermission();
 
@@ -54,7 +54,7 @@ namespace RalroLin.ViewModels
                 SecureStorage.RemoveAll();
                 // On iOS, sign-out returns to the login page with the shared demo account passed
                 // as parameters. Other platforms go to the campaign page.
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     await NavigationService.NavigateAsync("/LoginPage", ("username", "FightCorona"), ("password", "<DEMO_PASSWORD>"));
                 }
@@ -76,8 +76,8 @@ namespace RalroLin.ViewModels
                 if (await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Storage))
                 {
                     // The rationale alert is queued on the main thread and not awaited. The system
-                    // request on line 75 therefore goes ahead without waiting for the user to
-                    // dismiss it.
+                    // request below therefore goes ahead without waiting for the user to dismiss
+                    // it.
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         await this._pageDialogService.DisplayAlertAsync("Need Storage Access", "Storage access is required.", "OK");
@@ -160,7 +160,7 @@ namespace RalroLin.ViewModels
                 }
             };
 
-            var username = await SecureStorage.GetAsync("user_name");
+            var username = await SecureStorage.GetAsync(Constants.Username);
 
             // Only accounts other than FightCorona get the Change Password entry.
             if (!username.Equals("FightCorona"))
@@ -176,7 +176,7 @@ namespace RalroLin.ViewModels
                 });
             }
 
-            if (Preferences.Get("is_principal_user", false))
+            if (Preferences.Get(Constants.IsPrincipalUser, false))
             {
                 // Runs after the Change Password insert, so it pushes that item down one place.
                 // For a principal user who is not FightCorona, the tail becomes Courses(5), My
@@ -202,11 +202,11 @@ namespace RalroLin.ViewModels
             {
                 // The default is true, so the video page opens instead of the scanner until the
                 // HideILVideo preference is stored as false.
-                if (Preferences.Get("HideILVideo", true))
+                if (Preferences.Get(Constants.HideILVideo, true))
                 {
                     // Each page is wrapped in a NavigationPage so it has a navigation bar of its
                     // own.
-                    await _navigationService.NavigateAsync($"{nameof(NavigationPage)}/VideoPlayerPage", ("HideILVideo", true));
+                    await _navigationService.NavigateAsync($"{nameof(NavigationPage)}/VideoPlayerPage", (Constants.HideILVideo, true));
                 }
                 else
                 {
@@ -244,7 +244,7 @@ namespace RalroLin.ViewModels
                 }
                 else
                 {
-                    var password = await SecureStorage.GetAsync("user_password");
+                    var password = await SecureStorage.GetAsync(Constants.Password);
                     if (string.IsNullOrWhiteSpace(password))
                     {
                         await UserDialogs.Instance.AlertAsync("You don't have a password setup. Contact your system administrator on support@company.example", "Error", "OK");
@@ -293,9 +293,9 @@ namespace RalroLin.ViewModels
 
                                             await UserDialogs.Instance.AlertAsync("Your password has been changed successfully.", "Password Change", "OK");
                                             // The stored password is replaced only after the
-                                            // backend accepts the change, so the check at line 220
-                                            // matches the new password next time.
-                                            await SecureStorage.SetAsync("user_password", newPasswordResponse.Text);
+                                            // backend accepts the change, so the current-password
+                                            // check above matches the new password next time.
+                                            await SecureStorage.SetAsync(Constants.Password, newPasswordResponse.Text);
                                         }
                                         else
                                         {

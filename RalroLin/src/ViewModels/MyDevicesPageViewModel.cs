@@ -27,22 +27,22 @@ namespace RalroLin.ViewModels
         {
             _colors = new List<string>();
             MyDevices = new ObservableRangeCollection<AppUserDeviceInfo>();
-            MaxSubscriptions = Preferences.Get("MaxSubscriptions", 1).ToString();
-            PackageName = Preferences.Get("PackageName", "Bronze");
+            MaxSubscriptions = Preferences.Get(Constants.MaxSubscriptions, 1).ToString();
+            PackageName = Preferences.Get(Constants.PackageName, "Bronze");
         }
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             _colors.Clear();
             _colors.AddRange(new List<string> { "#B96CBD", "#49A24D", "#FDA838", "#F75355", "#00C6AE", "#455399" });
-            BlobCache.UserAccount.GetObject<List<AppUserDeviceInfo>>("Devices")
+            BlobCache.UserAccount.GetObject<List<AppUserDeviceInfo>>(Constants.Devices)
                 .Subscribe(devices =>
                 {
                     MyDevices.Clear();
                     for (int i = 0; i < devices.Count; i++)
                     {
                         var device = devices[i];
-                        device.Color = i <= 5 ? _colors[i] : _colors[0];
+                        device.Color = i < _colors.Count ? _colors[i] : _colors[0];
                         MyDevices.Add(device);
                     }
 

@@ -102,7 +102,7 @@ namespace RalroLin.ViewModels
         {
             // A reload happens only when "reload_data" is true. It is not forced, so the 30-day
             // staleness rule still decides whether anything is fetched.
-            if (parameters.ContainsKey("reload_data") && parameters.GetValue<bool>("reload_data"))
+            if (parameters.ContainsKey(Constants.ReloadData) && parameters.GetValue<bool>(Constants.ReloadData))
             {
                 GetPdfs();
             }
@@ -162,7 +162,7 @@ namespace RalroLin.ViewModels
             // The search page gets a snapshot of the list, so later refreshes do not change it.
             var parameters = new NavigationParameters
             {
-                {"pdfs", Pdfs.ToList()}
+                {Constants.Pdfs, Pdfs.ToList()}
             };
 
             await _navigationService.NavigateAsync("PDFSearchPage", parameters);
@@ -233,7 +233,7 @@ namespace RalroLin.ViewModels
             // when the predicate says the entry is stale. The subscriber may therefore run twice.
             // With force false, an entry stored 31 days ago is refetched, while one stored 10 days
             // ago is served from cache only.
-            BlobCache.UserAccount.GetAndFetchLatest("pdfs",
+            BlobCache.UserAccount.GetAndFetchLatest(Constants.Pdfs,
                     () => GetRemotePdfsAsync(),
                     offset => (DateTimeOffset.Now - offset) > TimeSpan.FromDays(30) || force)
                 .Subscribe(pdfs => Device.BeginInvokeOnMainThread(() =>

@@ -53,7 +53,7 @@ namespace RalroLin.ViewModels
             // has done it yet.
             if (!_pdfDataStore.IsInitialized)
             {
-                _pdfDataStore.Initialize("pdfs", false);
+                _pdfDataStore.Initialize(Constants.Pdfs, false);
             }
 
             _stopwatch = new Stopwatch();
@@ -101,7 +101,7 @@ namespace RalroLin.ViewModels
             // PDF is read here without a check, so this assumes OnNavigatedTo received a "pdf"
             // parameter.
             _stopwatch.Stop();
-            Analytics.TrackEvent("EndReadingSession", new Dictionary<string, string>
+            Analytics.TrackEvent(Constants.EndReadingSession, new Dictionary<string, string>
             {
                 {"Book Name", PDF.Title},{"Read Duration", $"{(int) _stopwatch.Elapsed.TotalMinutes} Mins"}
             });
@@ -111,7 +111,7 @@ namespace RalroLin.ViewModels
         {
             // Tells the previous page to reload when the book now has a local copy, so it can show
             // it as stored.
-            var returnParams = new NavigationParameters { { "reload_data", !string.IsNullOrWhiteSpace(PDF.LocalPath) } };
+            var returnParams = new NavigationParameters { { Constants.ReloadData, !string.IsNullOrWhiteSpace(PDF.LocalPath) } };
             return _navigationService.GoBackAsync(returnParams);
         }
 
@@ -143,7 +143,7 @@ namespace RalroLin.ViewModels
                         PDF.LocalPath = localPath = path;
                         // Saves the found path so later visits and the previous page see the book
                         // as stored.
-                        await _pdfDataStore.UpdateItemAsync("pdfs", PDF);
+                        await _pdfDataStore.UpdateItemAsync(Constants.Pdfs, PDF);
                     }
                     else
                     {
@@ -179,7 +179,7 @@ namespace RalroLin.ViewModels
                             if (status == PermissionStatus.Granted)
                             {
                                 PDF.LocalPath = localPath = await _localFileProvider.SaveFileToDisk(pdfBytes, $"{fileName}.pdf");
-                                await _pdfDataStore.UpdateItemAsync("pdfs", PDF);
+                                await _pdfDataStore.UpdateItemAsync(Constants.Pdfs, PDF);
                             }
                             else if (status != PermissionStatus.Unknown)
                             {

@@ -52,12 +52,12 @@ namespace RalroLin.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            if(!parameters.ContainsKey("pdfs"))
+            if(!parameters.ContainsKey(Constants.Pdfs))
                 return;
 
             // Search depends on this list. If no "pdfs" parameter arrived, PDFS stays null and
             // every search finds nothing.
-            PDFS = (List<Pdf>)parameters["pdfs"];
+            PDFS = (List<Pdf>)parameters[Constants.Pdfs];
         }
 
         private async Task ExecuteSearchCommand()

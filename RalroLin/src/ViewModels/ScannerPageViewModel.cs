@@ -20,12 +20,12 @@ namespace RalroLin.ViewModels
             
             // The scanned text arrives via MessagingCenter from the page; the subscription is
             // never removed here, so each instance keeps receiving "scan_result".
-            MessagingCenter.Subscribe<Views.ScannerPage, string>(this, "scan_result", (sender, text) =>
+            MessagingCenter.Subscribe<Views.ScannerPage, string>(this, Constants.ScanResult, (sender, text) =>
             {
                 // Navigation must run on the UI thread because the scan callback may arrive on a
                 // background thread.
                 Device.BeginInvokeOnMainThread(async () => await navigationService.NavigateAsync("/AugmentedRealityPage",
-                    new NavigationParameters { { "scan_result", text } }));
+                    new NavigationParameters { { Constants.ScanResult, text } }));
             });
         }
     }

@@ -24,18 +24,18 @@ namespace RalroLin.ViewModels
             {
                 // SecureStorage.GetAsync can throw on some devices; the catch below then asks for a
                 // sign-in, as when no token is stored.
-                var oauthToken = await SecureStorage.GetAsync("oauth_token");
+                var oauthToken = await SecureStorage.GetAsync(Constants.AccessToken);
                
                 // When no expiry is stored, the default is the current time, which never passes
                 // the strict "greater than now" check, so login is required.
-                var oauthTokenExpiry = Preferences.Get("oauth_token_expiry", DateTime.UtcNow);
+                var oauthTokenExpiry = Preferences.Get(Constants.TokenExpiry, DateTime.UtcNow);
                 
                 // Both a non-blank token and an unexpired expiry are needed to skip login.
                 if (!string.IsNullOrWhiteSpace(oauthToken) && oauthTokenExpiry > DateTime.UtcNow)
                 {
                     NavigateAbsoluteCommand.Execute("/CustomMasterPage/NavigationPage/PDFLibraryPage");
                 }
-                else if (Device.RuntimePlatform == "iOS")
+                else if (Device.RuntimePlatform == Device.iOS)
                 {
                     // On iOS an unauthenticated user goes straight to login; other platforms see
                     // the campaign page first.
@@ -49,7 +49,7 @@ namespace RalroLin.ViewModels
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
-                NavigateAbsoluteCommand.Execute(Device.RuntimePlatform == "iOS" ? "/LoginPage" : "/CoronaCampaignPage");
+                NavigateAbsoluteCommand.Execute(Device.RuntimePlatform == Device.iOS ? "/LoginPage" : "/CoronaCampaignPage");
             }
         }
 

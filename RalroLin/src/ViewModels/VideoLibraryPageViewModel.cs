@@ -151,7 +151,7 @@ namespace RalroLin.ViewModels
             // A copy of the list is passed, so the search page never sees later changes to Videos.
             var navigationParameters = new NavigationParameters
             {
-                { "videos", Videos.ToList() }
+                { Constants.Videos, Videos.ToList() }
             };
 
             await _navigationService.NavigateAsync("VideoSearchPage", navigationParameters).ConfigureAwait(false);
@@ -233,7 +233,7 @@ namespace RalroLin.ViewModels
         {
             // GetAndFetchLatest can emit twice: once from the cache, then again after the fetch,
             // so the subscriber must tolerate repeated replacement.
-            BlobCache.UserAccount.GetAndFetchLatest("videos",
+            BlobCache.UserAccount.GetAndFetchLatest(Constants.Videos,
                 GetRemoteVideosAsync,
                 offset =>
                 {

@@ -55,14 +55,14 @@ namespace RalroLin.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            if (!parameters.ContainsKey("videos"))
+            if (!parameters.ContainsKey(Constants.Videos))
             {
                 return;
             }
 
             // The parameter must be a List<Video>; another collection type throws an
             // InvalidCastException.
-            Videos = (List<Video>)parameters["videos"];
+            Videos = (List<Video>)parameters[Constants.Videos];
         }
 
         #endregion

@@ -22,7 +22,7 @@ namespace RalroLin.Views
         {
             base.OnAppearing();
             // Returns null when no name is stored, leaving the label empty.
-            userName.Text = await SecureStorage.GetAsync("user_name");
+            userName.Text = await SecureStorage.GetAsync(Constants.Username);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace RalroLin.Views
                 await Navigation.PopAsync();
                 // Sent after the pop so the opening page is visible again when it receives
                 // "scan_result"; subscribers filter on this sender type and message name.
-                MessagingCenter.Send(this, "scan_result", result);
+                MessagingCenter.Send(this, Constants.ScanResult, result);
             });
         }
 
@@ -49,7 +49,7 @@ namespace RalroLin.Views
 
             // Missing key defaults to false, so the warning shows on every appearance until the
             // user picks "Don't Show Again".
-            if (!Preferences.Get("HideARDialogprompt", false))
+            if (!Preferences.Get(Constants.HideARDialogPrompt, false))
             {
                 if (await UserDialogs.Instance.ConfirmAsync(
                                 $"Augmented Reality is only supported on selected devices however, the rest of our Interactive Learning experience works on all our supported devices." +
@@ -57,7 +57,7 @@ namespace RalroLin.Views
                                 $"On Android Augmented Reality works on devices with Android version 8 and later. You'll need to additionally download Google Play Services for AR from the Google Play Store.",
                                 "Attention", "Don't Show Again", "Ok"))
                 {
-                    Preferences.Set("HideARDialogprompt", true);
+                    Preferences.Set(Constants.HideARDialogPrompt, true);
                 }
             }
         }
