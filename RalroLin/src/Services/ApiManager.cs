@@ -60,10 +60,10 @@ namespace RalroLin.Services
         public async Task<HttpResponseMessage> GetVideos(Priority priority = Priority.UserInitiated)
         {
             var cts = new CancellationTokenSource();
-            var accessToken = await SecureStorage.GetAsync("oauth_token");
+            var accessToken = await SecureStorage.GetAsync(Constants.AccessToken);
             if (string.IsNullOrWhiteSpace(accessToken))
             {
-                accessToken = Preferences.Get("oauth_token", string.Empty);
+                accessToken = Preferences.Get(Constants.AccessToken, string.Empty);
             }
             var response = RemoteRequestAsync(() => _apiService.GetApi(priority).GetVideos("bearer " + accessToken, cancellationToken: cts.Token));
             // The source is registered under the Id of the returned task so that losing the
@@ -75,10 +75,10 @@ namespace RalroLin.Services
         public async Task<HttpResponseMessage> GetPdfs(Priority priority = Priority.UserInitiated)
         {
             var cts = new CancellationTokenSource();
-            var accessToken = await SecureStorage.GetAsync("oauth_token");
+            var accessToken = await SecureStorage.GetAsync(Constants.AccessToken);
             if (string.IsNullOrWhiteSpace(accessToken))
             {
-                accessToken = Preferences.Get("oauth_token", string.Empty);
+                accessToken = Preferences.Get(Constants.AccessToken, string.Empty);
             }
             var response = RemoteRequestAsync(() => _apiService.GetApi(priority).GetPdfs("bearer " + accessToken, cancellationToken: cts.Token));
             _runningTasks.Add(response.Id, cts);
@@ -99,10 +99,10 @@ namespace RalroLin.Services
         public async Task<HttpResponseMessage> GetAll(string key, Priority priority = Priority.UserInitiated)
         {
             var cts = new CancellationTokenSource();
-            var accessToken = await SecureStorage.GetAsync("oauth_token");
+            var accessToken = await SecureStorage.GetAsync(Constants.AccessToken);
             if (string.IsNullOrWhiteSpace(accessToken))
             {
-                accessToken = Preferences.Get("oauth_token", string.Empty);
+                accessToken = Preferences.Get(Constants.AccessToken, string.Empty);
             }
             var response = RemoteRequestAsync(() => _apiService.GetApi(priority).GetAll(key, "bearer " + accessToken, cancellationToken: cts.Token));
             _runningTasks.Add(response.Id, cts);
@@ -112,10 +112,10 @@ namespace RalroLin.Services
         public async Task<HttpResponseMessage> ChangePassword(Dictionary<string, object> data, Priority priority = Priority.UserInitiated)
         {
             var cts = new CancellationTokenSource();
-            var accessToken = await SecureStorage.GetAsync("oauth_token");
+            var accessToken = await SecureStorage.GetAsync(Constants.AccessToken);
             if (string.IsNullOrWhiteSpace(accessToken))
             {
-                accessToken = Preferences.Get("oauth_token", string.Empty);
+                accessToken = Preferences.Get(Constants.AccessToken, string.Empty);
             }
             var response = RemoteRequestAsync(() => _apiService.GetApi(priority).ChangePassword(data, "bearer " + accessToken, cancellationToken: cts.Token));
             _runningTasks.Add(response.Id, cts);
@@ -125,7 +125,7 @@ namespace RalroLin.Services
         public async Task<HttpResponseMessage> ResetPassword(string email, Priority priority = Priority.UserInitiated)
         {
             var cts = new CancellationTokenSource();
-            var response = RemoteRequestAsync(() => _apiService.GetApi(priority).RestPassword(email, cancellationToken: cts.Token));
+            var response = RemoteRequestAsync(() => _apiService.GetApi(priority).ResetPassword(email, cancellationToken: cts.Token));
             _runningTasks.Add(response.Id, cts);
             try { return await response; } finally { _ = _runningTasks.Remove(response.Id); }
         }

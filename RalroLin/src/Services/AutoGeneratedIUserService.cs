@@ -42,9 +42,9 @@ namespace RalroLin.Services
         /// The lookup string must stay identical to the interface member name as it is spelled
         /// there.
         /// </summary>
-        System.Threading.Tasks.Task<System.Net.Http.HttpResponseMessage> RalroLin.Services.IUserService.RestPassword(string data, System.Threading.CancellationToken cancellationToken)
+        System.Threading.Tasks.Task<System.Net.Http.HttpResponseMessage> RalroLin.Services.IUserService.ResetPassword(string data, System.Threading.CancellationToken cancellationToken)
         {
-            return ((System.Threading.Tasks.Task<System.Net.Http.HttpResponseMessage>)requestBuilder.BuildRestResultFuncForMethod("RestPassword", new Type[] { typeof(string), typeof(System.Threading.CancellationToken) } )(Client, new object[] { data, cancellationToken }));
+            return ((System.Threading.Tasks.Task<System.Net.Http.HttpResponseMessage>)requestBuilder.BuildRestResultFuncForMethod("ResetPassword", new Type[] { typeof(string), typeof(System.Threading.CancellationToken) } )(Client, new object[] { data, cancellationToken }));
         }
         
         System.Threading.Tasks.Task<System.Net.Http.HttpResponseMessage> RalroLin.Services.IUserService.GetPdfs(string token, System.Threading.CancellationToken cancellationToken)

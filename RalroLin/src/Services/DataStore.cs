@@ -77,8 +77,8 @@ namespace RalroLin.Services
         {
             // With no matching Id, nothing is removed and the entity is simply appended. A
             // replaced entity always moves to the end.
-            var _entity = Entities.FirstOrDefault(arg => arg.Id == entity.Id);
-            Entities.Remove(_entity);
+            var existing = Entities.FirstOrDefault(arg => arg.Id == entity.Id);
+            Entities.Remove(existing);
             Entities.Add(entity);
 
             await BlobCache.UserAccount.InsertObject(key, Entities);
@@ -88,8 +88,8 @@ namespace RalroLin.Services
         public async Task<bool> DeleteItemAsync(string key, string id)
         {
             // An unknown id removes nothing, but the cache is still rewritten.
-            var _entity = Entities.FirstOrDefault(arg => arg.Id == id);
-            Entities.Remove(_entity);
+            var existing = Entities.FirstOrDefault(arg => arg.Id == id);
+            Entities.Remove(existing);
 
             await BlobCache.UserAccount.InsertObject(key, Entities);
             return await Task.FromResult(true);

@@ -34,7 +34,7 @@ namespace RalroLin.Services
         /// </summary>
         [Post("/api/accounts/resetpassword")]
         [Headers("Content-Type: application/json")]
-        Task<HttpResponseMessage> RestPassword(
+        Task<HttpResponseMessage> ResetPassword(
             [Body(BodySerializationMethod.Serialized)] string data,
             CancellationToken cancellationToken
         );

@@ -93,20 +93,20 @@ namespace RalroLin.ViewModels
             if (responseMessage.IsSuccessStatusCode)
             {
                 var jsonResult = JsonConvert.DeserializeObject(await responseMessage.Content.ReadAsStringAsync()).ToString();
-                var myDeserializedClass = await Task.Run(() => JsonConvert.DeserializeObject<AuthenticationTicket>(jsonResult));
-                await SecureStorage.SetAsync("oauth_token", myDeserializedClass.AccessToken);
-                Preferences.Set("is_principal_user", myDeserializedClass.IsPrincipalUser);                
-                Preferences.Set("PackageName", myDeserializedClass.Package.Name);
-                Preferences.Set("MaxSubscriptions", myDeserializedClass.Package.MaxSubscriptions);
-                Preferences.Set("oauth_token_expiry", myDeserializedClass.ExpiresIn.DateTime);
-                Preferences.Set("user_id", myDeserializedClass.UserId);
-                Preferences.Set("user_level", int.Parse(myDeserializedClass.UserLevel));
-                await SecureStorage.SetAsync("user_name", myDeserializedClass.UserName);
-                await SecureStorage.SetAsync("user_password", this.Password.Trim());
+                var ticket = await Task.Run(() => JsonConvert.DeserializeObject<AuthenticationTicket>(jsonResult));
+                await SecureStorage.SetAsync(Constants.AccessToken, ticket.AccessToken);
+                Preferences.Set(Constants.IsPrincipalUser, ticket.IsPrincipalUser);                
+                Preferences.Set(Constants.PackageName, ticket.Package.Name);
+                Preferences.Set(Constants.MaxSubscriptions, ticket.Package.MaxSubscriptions);
+                Preferences.Set(Constants.TokenExpiry, ticket.ExpiresIn.DateTime);
+                Preferences.Set(Constants.UserId, ticket.UserId);
+                Preferences.Set(Constants.UserLevel, int.Parse(ticket.UserLevel));
+                await SecureStorage.SetAsync(Constants.Username, ticket.UserName);
+                await SecureStorage.SetAsync(Constants.Password, this.Password.Trim());
 
-                if (myDeserializedClass.IsPrincipalUser)
+                if (ticket.IsPrincipalUser)
                 {
-                    Akavache.BlobCache.UserAccount.InsertObject("Devices", myDeserializedClass.Devices);
+                    Akavache.BlobCache.UserAccount.InsertObject(Constants.Devices, ticket.Devices);
                 }
 
                 NavigateAbsoluteCommand.Execute("/CustomMasterPage/NavigationPage/PDFLibraryPage");
@@ -115,24 +115,24 @@ namespace RalroLin.ViewModels
             else
             {
                 var errorMsg = "Unable to login";
-                var jsonResult = (await responseMessage.Content.ReadAsStringAsync()).ToString();
+                var jsonResult = await responseMessage.Content.ReadAsStringAsync();
                 try
                 {
 
 
-                    var myDeserializedClass = JsonConvert.DeserializeObject<ErrorResponse>(jsonResult);
-                    if (myDeserializedClass != null && myDeserializedClass.LoginFailure?.Length > 0)
+                    var errorResponse = JsonConvert.DeserializeObject<ErrorResponse>(jsonResult);
+                    if (errorResponse != null && errorResponse.LoginFailure?.Length > 0)
                     {
                         errorMsg = $"The following errors occured: {Environment.NewLine}";
-                        for (var i = 0; i < myDeserializedClass.LoginFailure.Length; i++)
+                        for (var i = 0; i < errorResponse.LoginFailure.Length; i++)
                         {
-                            if (i != myDeserializedClass.LoginFailure.Length - 1)
+                            if (i != errorResponse.LoginFailure.Length - 1)
                             {
-                                errorMsg += $"{i + 1}. {myDeserializedClass.LoginFailure[i]} {Environment.NewLine}";
+                                errorMsg += $"{i + 1}. {errorResponse.LoginFailure[i]} {Environment.NewLine}";
                             }
                             else
                             {
-                                errorMsg += $"{i + 1}. {myDeserializedClass.LoginFailure[i]}";
+                                errorMsg += $"{i + 1}. {errorResponse.LoginFailure[i]}";
                             }
                         }
                     }

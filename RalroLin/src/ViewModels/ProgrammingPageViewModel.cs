@@ -116,7 +116,7 @@ namespace RalroLin.ViewModels
         {
             var parameters = new NavigationParameters
             {
-                {"videos", ProtocodeVideos.ToList()}
+                {Constants.Videos, ProtocodeVideos.ToList()}
             };
 
             await _navigationService.NavigateAsync(nameof(VideoSearchPage), parameters).ConfigureAwait(false);
@@ -149,11 +149,10 @@ namespace RalroLin.ViewModels
 
 
         /// <summary>
-        /// Hides the base InitializeAsync, so it runs only when called through this type. The try
-        /// only covers queueing the work. Exceptions inside the main-thread callback are not caught
-        /// here, and IsBusy is cleared before that work runs.
+        /// The try only covers queueing the work. Exceptions inside the main-thread callback are
+        /// not caught here, and IsBusy is cleared before that work runs.
         /// </summary>
-        public new async Task InitializeAsync()
+        public async Task InitializeAsync()
         {
             try
             {
@@ -207,7 +206,7 @@ namespace RalroLin.ViewModels
         {
             // Reads the book list cached under "pdfs" in the user account cache. The manual is
             // found by its OriginalTitle, and nothing is added when it is missing from the list.
-            var data = await BlobCache.UserAccount.GetObject<List<Pdf>>("pdfs");
+            var data = await BlobCache.UserAccount.GetObject<List<Pdf>>(Constants.Pdfs);
 
             var manual = data.FirstOrDefault(x => x.OriginalTitle == "ProtocodeManual");
             if (manual != null)
@@ -227,7 +226,7 @@ namespace RalroLin.ViewModels
             // subscriber can run twice. Here force is true, so a fetch happens on every load, not
             // just after 30 days.
             BlobCache.UserAccount.GetAndFetchLatest(
-                    "videos",
+                    Constants.Videos,
                     GetRemoteVideosAsync,
                     offset =>
                     {

@@ -139,7 +139,7 @@ namespace RalroLin.ViewModels
         {
             // The "HideILVideo" key builds the fixed intro video instead of reading a "video"
             // parameter.
-            if (parameters.ContainsKey("HideILVideo"))
+            if (parameters.ContainsKey(Constants.HideILVideo))
             {
                 Video = new Video
                 {
@@ -171,7 +171,7 @@ namespace RalroLin.ViewModels
             {
                 // Stores false when the user opts out; the key matches the navigation parameter
                 // checked in OnNavigatedTo.
-                Preferences.Set("HideILVideo", false);
+                Preferences.Set(Constants.HideILVideo, false);
             }
            
             try
@@ -190,7 +190,7 @@ namespace RalroLin.ViewModels
             
             _stopwatch.Stop();
             
-            Analytics.TrackEvent("EndVideoSession", new System.Collections.Generic.Dictionary<string, string>
+            Analytics.TrackEvent(Constants.EndVideoSession, new System.Collections.Generic.Dictionary<string, string>
             {
                 { "Video Name", Video.Title },
                 { "Watch Duration", $"{(int) _stopwatch.Elapsed.TotalMinutes} Mins" }
@@ -201,7 +201,7 @@ namespace RalroLin.ViewModels
         {
             await Xamarin.Essentials.Share.RequestAsync(new ShareTextRequest
             {
-                Uri = Device.RuntimePlatform == "Android" ? "https://play.google.com/store/apps/details?id=com.prileno.digitallibrary" : "",
+                Uri = Device.RuntimePlatform == Device.Android ? "https://play.google.com/store/apps/details?id=com.prileno.digitallibrary" : "",
                 Title = "PRILENO Learn App",
                 Text = $"Hi! I'm learning so much watching '{Video.Title}' on the PRILENO Learn App. Download from the Google Play or Apple App Store and enjoy the amazing content.{Environment.NewLine}"
                 
@@ -214,8 +214,8 @@ namespace RalroLin.ViewModels
         string FormatSeekingMessage(long timeDiff, long finalTime, Direction direction)
         {
             // The direction gives the sign, so minutes and seconds are printed without their own.
-            var timeDiffTimeSpan = TimeSpan.FromMilliseconds((double) (decimal) timeDiff);
-            var finalTimeTimeSpan = TimeSpan.FromMilliseconds((double) (decimal) finalTime);
+            var timeDiffTimeSpan = TimeSpan.FromMilliseconds(timeDiff);
+            var finalTimeTimeSpan = TimeSpan.FromMilliseconds(finalTime);
             var directionSign = direction == Direction.Right ? "+" : "-";
             return $"Seeking ({direction} swipe): {directionSign}{Math.Abs(timeDiffTimeSpan.Minutes)}:{Math.Abs(timeDiffTimeSpan.Seconds):D2} ({finalTimeTimeSpan.Minutes}:{Math.Abs(finalTimeTimeSpan.Seconds):D2})";
         }
@@ -281,15 +281,15 @@ namespace RalroLin.ViewModels
                     {
                         // Y grows downward, so negating it makes an upward drag raise volume:
                         // Volume 40 and TotalY −25 give 65.
-                        int augend = (int) (Volume + e.TotalY * -1);
-                        _finalVolume = VolumeRangeCheck(augend);
+                        int volume = (int) (Volume + e.TotalY * -1);
+                        _finalVolume = VolumeRangeCheck(volume);
                         Message = FormatVolumeMessage(_finalVolume, Direction.Top);
                         _volumeChanged = true;
                     }
                     else if (e.TotalY > 0 && e.TotalY > Math.Abs(e.TotalX))
                     {
-                        int augend = (int) (Volume + e.TotalY * -1);
-                        _finalVolume = VolumeRangeCheck(augend);
+                        int volume = (int) (Volume + e.TotalY * -1);
+                        _finalVolume = VolumeRangeCheck(volume);
                         Message = FormatVolumeMessage(_finalVolume, Direction.Bottom);
                         _volumeChanged = true;
                     }

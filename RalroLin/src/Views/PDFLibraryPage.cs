@@ -13,11 +13,10 @@ using Xamarin.Forms.Internals;
 
 namespace RalroLin.Views
 {
-    [Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/PDFLibraryPage.xaml")]
-    public partial class PDFLibraryPage : Xamarin.Forms.ContentPage
+    public partial class PDFLibraryPage : ContentPage
     {
         /// <summary>
-        /// The XAML layout must be loaded here, before any named element is used.
+        /// The layout is built in code here, before any of its elements is used.
         /// </summary>
         public PDFLibraryPage()
         {

@@ -11,7 +11,6 @@ using Com.Google.AR.Core.Exceptions;
 using RalroLin.Controls;
 using RalroLin.Droid.Renderers;
 using RalroLin.ViewModels;
-using UIViewRenderer = Xamarin.Forms.Platform.Android.ViewRenderer<RalroLin.Controls.ARView, Android.Views.View>;
 using Xamarin.Forms.Platform.Android;
 using Urho.Droid;
 using Urho;
@@ -19,7 +18,7 @@ using Urho;
 [assembly: Xamarin.Forms.ExportRenderer(typeof(RalroLin.Controls.ARView), typeof(ARViewRenderer))]
 namespace RalroLin.Droid.Renderers
 {
-    public class ARViewRenderer : UIViewRenderer
+    public class ARViewRenderer : ViewRenderer<ARView, Android.Views.View>
     {
         bool launched;
         UrhoSurfacePlaceholder surface;
@@ -42,12 +41,12 @@ namespace RalroLin.Droid.Renderers
                 }
             });
 
-            Xamarin.Forms.MessagingCenter.Subscribe<AugmentedRealityPageViewModel>(this, "restart_game", async (sender) =>
+            Xamarin.Forms.MessagingCenter.Subscribe<AugmentedRealityPageViewModel>(this, Constants.RestartGame, async (sender) =>
             {
                 await RestartGame();
             });
 
-            Xamarin.Forms.MessagingCenter.Subscribe<AugmentedRealityPageViewModel>(this, "destroy", (sender) =>
+            Xamarin.Forms.MessagingCenter.Subscribe<AugmentedRealityPageViewModel>(this, Constants.Destroy, (sender) =>
             {
                 surface?.Stop();
                 surface = null;

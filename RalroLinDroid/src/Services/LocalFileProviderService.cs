@@ -11,7 +11,7 @@ namespace RalroLin.Droid.Services
         private readonly string _rootDir;
         public LocalFileProviderService()
         {
-            string userId = Preferences.Get("user_id", "pdfjs");
+            string userId = Preferences.Get(Constants.UserId, "pdfjs");
 
             // Files go in a hidden folder, named with a leading dot plus the stored user id, or
             // "pdfjs" when none is stored.
@@ -56,9 +56,9 @@ namespace RalroLin.Droid.Services
         public Task<(bool, string)> FileExists(string fileName)
         {
             // The path comes back even when the file is missing, so callers can save there.
-            string expectedDir = Path.Combine(_rootDir, fileName);
+            string filePath = Path.Combine(_rootDir, fileName);
 
-            return Task.FromResult((File.Exists(expectedDir), expectedDir));
+            return Task.FromResult((File.Exists(filePath), filePath));
         }
     }
 }
