@@ -13,7 +13,7 @@ using Xunit;
 
 namespace RalroLin.Tests
 {
-    // One short test a job of the phone (issue 8), driven through the phone stand-in as a person uses it.
+    // One short test a job of the phone, driven through the phone stand-in as a person uses it.
     public sealed class JobTests : IClassFixture<ServerFixture>, IDisposable
     {
         const string Ama = "reader2021";
@@ -57,7 +57,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job01_Start_SplashThenCampaign_StoredTokenOpensLibrary()
+        public void Start_SplashThenCampaign_StoredTokenOpensLibrary()
         {
             var phone = Start();
             Assert.Contains("page: CoronaCampaignPage", phone.Screen);
@@ -73,7 +73,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job02_Campaign_SwipeCards_InstructionOnCard7OpensLogin()
+        public void Campaign_SwipeCards_InstructionOnCard7OpensLogin()
         {
             var phone = Start();
             Assert.Contains("carousel carousel (2/8):", phone.Do("swipe 1"));
@@ -85,7 +85,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job03_Login_EmptyUsernameRefused_RightOneOpensMenuWithLibrary()
+        public void Login_EmptyUsernameRefused_RightOneOpensMenuWithLibrary()
         {
             var phone = Start();
             phone.Do("swipe 7", "ok", "type Password wrong", "tap Login");
@@ -98,7 +98,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job04_ForgotPassword_EmptyRefused_ResetMailsANewPassword()
+        public void ForgotPassword_EmptyRefused_ResetMailsANewPassword()
         {
             var phone = Start();
             phone.Do("swipe 7", "ok");
@@ -123,7 +123,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job05_TermsAndPrivacyLinks_OpenTheBrowser()
+        public void TermsAndPrivacyLinks_OpenTheBrowser()
         {
             var phone = Start();
             phone.Do("swipe 7", "ok");
@@ -132,7 +132,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job06_LoginOutline_FollowsFocusedFieldThenButton()
+        public void LoginOutline_FollowsFocusedFieldThenButton()
         {
             var phone = Start();
             Assert.Contains("canvas: blank", phone.Do("swipe 7", "ok"));
@@ -141,7 +141,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job07_BookLibrary_ShelvesFromServer_NewestFirst_OfflineBanner_Cached()
+        public void BookLibrary_ShelvesFromServer_NewestFirst_OfflineBanner_Cached()
         {
             var phone = SignedIn();
             var screen = phone.WaitFor("Core Mathematics SHS 2");
@@ -159,7 +159,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job08_BookSearch_MatchingTitles_ResultOpensReader()
+        public void BookSearch_MatchingTitles_ResultOpensReader()
         {
             var phone = SignedIn();
             phone.WaitFor("Algebra Basics");
@@ -170,7 +170,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job09_BookReader_DownloadsOnce_Share_MarksDownloaded_OfflineNeedsACopy()
+        public void BookReader_DownloadsOnce_Share_MarksDownloaded_OfflineNeedsACopy()
         {
             var phone = SignedIn();
             phone.WaitFor("Algebra Basics");
@@ -191,7 +191,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job10_VideoLibrary_ScienceShelf_SearchOpensPlayer()
+        public void VideoLibrary_ScienceShelf_SearchOpensPlayer()
         {
             var phone = SignedIn();
             phone.Do("menu", "tap Science Experiments");
@@ -207,7 +207,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job11_VideoPlayer_Plays_Shares_PansVolumeAndSeek_LeavingReportsSession()
+        public void VideoPlayer_Plays_Shares_PansVolumeAndSeek_LeavingReportsSession()
         {
             var phone = SignedIn();
             phone.Do("menu", "tap Science Experiments");
@@ -227,7 +227,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job12_Menu_EntriesForPrincipalUser_SwlTvOpensBrowser_EntryOpensPage()
+        public void Menu_EntriesForPrincipalUser_SwlTvOpensBrowser_EntryOpensPage()
         {
             var phone = SignedIn();
             var menu = phone.Do("menu");
@@ -238,7 +238,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job13_ChangePassword_WrongCurrentRefused_NewOneSentAndStored()
+        public void ChangePassword_WrongCurrentRefused_NewOneSentAndStored()
         {
             var phone = SignedIn();
             try
@@ -259,7 +259,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job14_SignOut_ClearsStoredData_BackToCampaign()
+        public void SignOut_ClearsStoredData_BackToCampaign()
         {
             var phone = SignedIn();
             Assert.Contains("page: CoronaCampaignPage", phone.Do("menu", "tap Sign Out"));
@@ -268,7 +268,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job15_MyDevices_ColoursPackageAndCount()
+        public void MyDevices_ColoursPackageAndCount()
         {
             var phone = SignedIn();
             var screen = phone.Do("menu", "tap My Devices");
@@ -281,7 +281,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job16_Programming_VideosInCourseOrder_Manual_Search()
+        public void Programming_VideosInCourseOrder_Manual_Search()
         {
             var phone = SignedIn();
             phone.Do("menu", "tap Programming For Everyone");
@@ -297,7 +297,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job17_ProfessionalCoursesAndAssessments_Open()
+        public void ProfessionalCoursesAndAssessments_Open()
         {
             var phone = SignedIn();
             var courses = phone.Do("menu", "tap Professional Courses");
@@ -309,7 +309,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job18_InteractiveLearning_IntroOnce_ArNoticeRemembered_Torch_ScanOpensAr()
+        public void InteractiveLearning_IntroOnce_ArNoticeRemembered_Torch_ScanOpensAr()
         {
             var phone = SignedIn();
             var intro = phone.Do("menu", "tap Interactive Learning");
@@ -331,7 +331,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job19_ArPage_GameStarts_Restarts_TouchPlaces_PinchScales_LeavingStops()
+        public void ArPage_GameStarts_Restarts_TouchPlaces_PinchScales_LeavingStops()
         {
             var phone = SignedIn();
             phone.Do("menu", "tap Interactive Learning", "tap Skip", "answer Ok", "scan HOUSE-01");
@@ -351,7 +351,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job20_Offline_Banner_RequestsAnsweredNoNetwork_OnlineAgain()
+        public void Offline_Banner_RequestsAnsweredNoNetwork_OnlineAgain()
         {
             var phone = SignedIn();
             Assert.Contains("label: Offline Mode Activated", phone.Do("offline"));
@@ -364,7 +364,7 @@ namespace RalroLin.Tests
         }
     }
 
-    // The 003_Com binding classes on the Java stand-in, as the README's example uses them.
+    // The Com binding classes on the Java stand-in, as the README's example uses them.
     public class ComJobTest
     {
         sealed class Handler : SDLJoystickHandler
@@ -375,7 +375,7 @@ namespace RalroLin.Tests
         }
 
         [Fact]
-        public void Job21_Com_BuildConfig_ManagedToJava_JavaToOverride_ElseJavaDefault()
+        public void Com_BuildConfig_ManagedToJava_JavaToOverride_ElseJavaDefault()
         {
             var console = Console.Out;
             var java = new StringWriter();
